@@ -1,0 +1,34 @@
+using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Renderer;
+
+namespace Menu.Tools
+{
+    /// <summary>
+    /// Runs its action on every frame the button is not held, not just once on release.
+    /// </summary>
+    public class GenericReleaseAcivator : MenuItem
+    {
+        Buttons button;
+        PressActivator activator;
+
+        public GenericReleaseAcivator(Buttons b, PressActivator activate)
+        {
+            activator = activate;
+            button = b;
+        }
+
+        public delegate void PressActivator();
+
+        public override void HandleInput(Renderer.TimeTracker gameTime)
+        {
+            // Fires each frame while the button is up, so the action should tolerate repeated
+            // calls.
+            if (!ControlManager.HoldingButton(ControlManager.ActiveMenuIndex, button))
+            {
+                activator();
+            }
+        }
+    }
+}
