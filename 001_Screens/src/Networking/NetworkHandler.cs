@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Net;
+using Renderer;
 using Microsoft.Xna.Framework.GamerServices;
 using System.IO;
 using Avatar;

@@ -37,9 +37,12 @@ namespace PixelAnimator3d
             this.Content.RootDirectory = "Content";
 
             Components.Add(new GamerServicesComponent(this));
-            // Multisampling and vsync are requests; the device may not grant them.
-            graphics.PreferMultiSampling = true;
+            // Vsync is a request the device may not grant. Multisampling stays off: where it cannot be
+            // granted (Xvfb), MonoGame fails to create the device instead of falling back as XNA did.
+            graphics.PreferMultiSampling = false;
             graphics.SynchronizeWithVerticalRetrace = true;
+            // XNA took the HiDef profile (32-bit indices, instancing) from the project; MonoGame needs it set here.
+            graphics.GraphicsProfile = GraphicsProfile.HiDef;
             // Variable time step: Update runs once per frame, so timers below must scale by
             // elapsed time rather than count frames.
             this.IsFixedTimeStep = false;

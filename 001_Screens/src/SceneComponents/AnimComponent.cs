@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 
 using Renderer;
-using RenderComponents;
 using Menu;
 using Primitives3D;
 using Renderer3D;

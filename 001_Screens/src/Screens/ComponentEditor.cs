@@ -7,7 +7,6 @@ using Renderer3D;
 using Primitives3D;
 using Microsoft.Xna.Framework.Input;
 using PixelAnimator3d;
-using AnimationControl;
 using System.IO;
 
 namespace Screens
@@ -117,7 +116,7 @@ namespace Screens
             GeometricPrimitive.LightColor = new Color((Color.Gray.ToVector3() + Color.White.ToVector3()) / 2);
         }
 
-        public override void Draw(Microsoft.Xna.Framework.TimeTracker gameTime)
+        public override void Draw(TimeTracker gameTime)
         {
             // Draw the actual game entities
             Vector3 target = m_camControl.CamPos + m_camControl.LookVec;
@@ -157,7 +156,7 @@ namespace Screens
             }
         }
 
-        public override void HandleInput(Microsoft.Xna.Framework.TimeTracker gameTime)
+        public override void HandleInput(TimeTracker gameTime)
         {
             if (m_pause != null)
             {
@@ -211,7 +210,7 @@ namespace Screens
             new MenuScreen(device, new BackdropCubes(device));
         }
 
-        public override void Update(Microsoft.Xna.Framework.TimeTracker gameTime)
+        public override void Update(TimeTracker gameTime)
         {
             if(m_pause != null)
             {

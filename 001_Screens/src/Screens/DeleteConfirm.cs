@@ -40,7 +40,7 @@ namespace Screens
         {
             m_bg.Draw(gameTime);
             m_back.Draw(gameTime);
-            SceneRenderer.DrawStringCentered(fonts.MenuFont, m_msg, SceneRenderer.GetCameraPosition());
+            SceneRenderer.DrawStringCentered(fonts.menuFont, m_msg, SceneRenderer.GetCameraPosition());
             for (int i = 0; i < m_menuItems.Count; i++)
             {
                 // Items sit 90 below the message and 50 apart.

@@ -81,7 +81,7 @@ namespace Screens
         public void Draw(TimeTracker gameTime)
         {
             m_bg.Draw(gameTime);
-            SceneRenderer.DrawStringCentered(fonts.MenuFont, m_deleteText, SceneRenderer.GetCameraPosition());
+            SceneRenderer.DrawStringCentered(fonts.menuFont, m_deleteText, SceneRenderer.GetCameraPosition());
             for (int i = 0; i < m_menuItems.Count; i++)
             {
                 m_menuItems[i].Draw(gameTime, SceneRenderer.GetCameraPosition() + new Vector2(0.0f, 90.0f + 50.0f * i));

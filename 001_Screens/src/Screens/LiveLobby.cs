@@ -6,6 +6,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Networking;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Net;
+using Renderer;
 using CustomAvatarAnimation;
 
 namespace Screens

@@ -8,7 +8,6 @@ using Microsoft.Xna.Framework.Input;
 using System.IO;
 using WorldBuilder;
 using Renderer3D;
-using AnimationControl;
 using SceneComponents;
 using Primitives3D;
 using PixelAnimator3d;
@@ -205,7 +204,7 @@ namespace Screens
             }
         }
 
-        public override void Draw(Microsoft.Xna.Framework.TimeTracker gameTime)
+        public override void Draw(TimeTracker gameTime)
         {
             m_bg.Draw(gameTime);
             m_cubes.Draw(gameTime);
@@ -240,7 +239,7 @@ namespace Screens
 
         }
 
-        public override void Update(Microsoft.Xna.Framework.TimeTracker gameTime)
+        public override void Update(TimeTracker gameTime)
         {
             m_cubes.Update(gameTime);
 
@@ -290,7 +289,7 @@ namespace Screens
             }
         }
 
-        public override void HandleInput(Microsoft.Xna.Framework.TimeTracker gameTime)
+        public override void HandleInput(TimeTracker gameTime)
         {
             // Start, B and Back all act as Cancel and end input handling for this frame.
             if (ControlManager.PressedStart(ControlManager.ActiveMenuIndex) || ControlManager.PressedButton(ControlManager.ActiveMenuIndex, Buttons.B) || ControlManager.PressedBackButton(ControlManager.ActiveMenuIndex))

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Renderer;
+using PixelAnimator3d;
 
 namespace Screens
 {
@@ -148,12 +149,12 @@ namespace Screens
                 ScreenStorage.PopScreen("");
                 if (m_iFolderIndex < SaveManager.PropFiles.Count)
                 {
-                    m_screen.AddPropInstance(SaveManager.PropFiles[m_iFolderIndex][m_iIndex], m_iFolderIndex);
+                    m_screen.AddPropInstance(SaveManager.PropFiles[m_iFolderIndex][m_iIndex], m_iFolderIndex, true);
                 }
                 else
                 {
                     // Sample props are identified only by their displayed file name.
-                    m_screen.AddPropInstance(((ImageDescriptionItem)m_iconImageButtons[m_iIndex]).Text[0], m_iFolderIndex);
+                    m_screen.AddPropInstance(((ImageDescriptionItem)m_iconImageButtons[m_iIndex]).Text[0], m_iFolderIndex, true);
                 }
             }
         }

@@ -16,8 +16,8 @@ namespace Screens
         public bool IsActivated { get; set; }
         public Vector2 Size { get; set; }
 
-        public abstract void Draw(PixelAnimator3d.TimeTracker gameTime, Vector2 pos);
-        public abstract void Update(PixelAnimator3d.TimeTracker gameTime);
+        public abstract void Draw(TimeTracker gameTime, Vector2 pos);
+        public abstract void Update(TimeTracker gameTime);
     }
 
     public class BasicTextMenuItem : MenuSelectionItem
@@ -44,12 +44,12 @@ namespace Screens
             }
         }
 
-        public override void Draw(PixelAnimator3d.TimeTracker gameTime, Vector2 pos)
+        public override void Draw(TimeTracker gameTime, Vector2 pos)
         {
             SceneRenderer.DrawStringCentered(fonts.menuFont, m_text, pos, Color.Black, new Vector2(m_scale, m_scale),1000);
         }
 
-        public override void Update(PixelAnimator3d.TimeTracker gameTime)
+        public override void Update(TimeTracker gameTime)
         {
             // The text grows toward full size at 3 units per second while selected and shrinks
             // back to 0.6 otherwise, so going from 0.6 to 1 takes about 0.13 s.
@@ -95,7 +95,7 @@ namespace Screens
             Size = new Vector2(900, 60);
         }
 
-        public override void Draw(PixelAnimator3d.TimeTracker gameTime, Vector2 pos)
+        public override void Draw(TimeTracker gameTime, Vector2 pos)
         {
             Color c = Color.Black;
             if (IsActivated)
@@ -110,7 +110,7 @@ namespace Screens
             m_spr.Draw(gameTime);
         }
 
-        public override void Update(PixelAnimator3d.TimeTracker gameTime)
+        public override void Update(TimeTracker gameTime)
         {
             // The bar stays gray until a quality measurement has arrived.
             if (m_session.QualityOfService.IsAvailable)
@@ -157,7 +157,7 @@ namespace Screens
             get { return m_text; }
         }
 
-        public override void Draw(PixelAnimator3d.TimeTracker gameTime, Vector2 pos)
+        public override void Draw(TimeTracker gameTime, Vector2 pos)
         {
             m_spr.Position = pos + new Vector2(-340, 0);
             m_spr.Draw(gameTime);
@@ -172,7 +172,7 @@ namespace Screens
             }
         }
 
-        public override void Update(PixelAnimator3d.TimeTracker gameTime)
+        public override void Update(TimeTracker gameTime)
         {
             // The test compares against 1.0, but the clamp stops the scale at m_maxScale (0.85).
             if (IsActivated && m_scale < 1.0f)

@@ -4,7 +4,6 @@ using System.Linq;
 using SoundManagement;
 using Renderer;
 using Microsoft.Xna.Framework.Input;
-using Dash;
 using Microsoft.Xna.Framework;
 
 namespace Screens

@@ -8,7 +8,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using SceneComponents;
 using Menu;
-using AvatarCustomAnimation;
 using PixelAnimator3d;
 
 namespace Screens

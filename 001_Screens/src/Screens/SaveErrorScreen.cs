@@ -25,7 +25,7 @@ namespace Screens
       
         }
 
-        public override void Draw(PixelAnimator3d.TimeTracker gameTime)
+        public override void Draw(TimeTracker gameTime)
         {
             // The background is drawn first and the text last, so the message stays on top of the
             // cubes.
@@ -34,12 +34,12 @@ namespace Screens
             SceneRenderer.DrawStringCentered(fonts.menuFont, m_failMsg, SceneRenderer.GetCameraPosition(), Color.Black,1000);
         }
 
-        public override void Update(PixelAnimator3d.TimeTracker gameTime)
+        public override void Update(TimeTracker gameTime)
         {
             m_cubes.Update(gameTime);
         }
 
-        public override void HandleInput(PixelAnimator3d.TimeTracker gameTime)
+        public override void HandleInput(TimeTracker gameTime)
         {
             // Confirming pops this screen and returns to whatever screen pushed it.
             if (ControlManager.PressedActivate(ControlManager.ActiveMenuIndex))

@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using SceneComponents;
-using Physics;
 using Renderer3D;
 
 namespace Screens {

@@ -21,7 +21,7 @@ namespace Screens
         public TimeSetter(SceneBuildController controller, int frame, int frameDef, bool isStartTime, int minTime = 0, int maxTime = 10000)
         {
             m_backupFrame = frame;
-            m_vis = new TimeLineVisualizer(frameDef, maxTime, minTime);
+            m_vis = new TimeLineVisualizer(frameDef, maxTime, minTime, true);
             m_controller = controller;
             m_bIsStartTime = isStartTime;
             m_controller.ChangeSceneTime((int)m_vis.CurTime);

@@ -2,6 +2,7 @@ namespace SoundManagement
 {
     using System.Collections.Generic;
     using Microsoft.Xna.Framework.Audio;
+    using Renderer;
 
     public static class SoundPlayer
     {

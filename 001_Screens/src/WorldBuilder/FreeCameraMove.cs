@@ -2,14 +2,10 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
-using BlockEngineRunner;
 using Menu;
 using Renderer;
-using AudioManager;
-using RenderComponents;
 using Renderer3D;
 using SceneComponents;
-using BasePixelEngine;
 
 namespace WorldBuilder
 {

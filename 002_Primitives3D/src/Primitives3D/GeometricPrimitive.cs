@@ -389,7 +389,7 @@ namespace Primitives3D
 
             }
             // These are 32-bit indices, which in XNA 4 need the HiDef profile.
-            indexBuffer = new IndexBuffer(graphicsDevice, typeof(int), indices.Count, BufferUsage.None);
+            indexBuffer = new IndexBuffer(graphicsDevice, IndexElementSize.ThirtyTwoBits, indices.Count, BufferUsage.None);
 
             indexBuffer.SetData(indices.ToArray());
 

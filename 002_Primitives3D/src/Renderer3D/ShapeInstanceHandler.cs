@@ -3,6 +3,7 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Primitives3D;
+using Renderer;
 
 namespace Renderer3D
 {
