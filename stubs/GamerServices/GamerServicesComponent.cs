@@ -74,7 +74,7 @@ namespace Microsoft.Xna.Framework.GamerServices
             Viewport view = GraphicsDevice.Viewport;
             Vector2 pos = new Vector2((int)(view.Width - size.X) / 2, (int)(view.Height - size.Y) / 2);
             m_spriteBatch.Begin();
-            m_spriteBatch.Draw(m_white, new Rectangle((int)pos.X - 24, (int)pos.Y - 24, (int)size.X + 48, (int)size.Y + 48), Color.Black * 0.85f);
+            m_spriteBatch.Draw(m_white, new Rectangle((int)pos.X - 24, (int)pos.Y - 24, (int)size.X + 48, (int)size.Y + 48), Color.Black);
             m_spriteBatch.DrawString(Font, text, pos, Color.White);
             m_spriteBatch.End();
         }
