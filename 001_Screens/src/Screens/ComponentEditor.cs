@@ -27,6 +27,7 @@ namespace Screens
 
         string m_propName;
         int m_iFolderIndex;
+        string m_folderName;
 
         ProcessedCubeShape m_drawShape;
         ProcessedCubeShape m_selectedDrawShape;
@@ -61,6 +62,7 @@ namespace Screens
                 if (SaveManager.Folders.Count > folder)
                 {
                     str = SaveManager.GetPropReader(filename, folder);
+                    m_folderName = SaveManager.Folders[folder];
                 }
                 else
                 {
@@ -181,6 +183,19 @@ namespace Screens
         {
             m_propName = name;
             m_iFolderIndex = folder;
+            m_folderName = SaveManager.Folders[folder];
+        }
+
+        /// <summary>
+        /// Where the model's folder is now in SaveManager.Folders. The folder is held by name,
+        /// because a new folder moves every other one along.
+        /// </summary>
+        public int FolderIndex
+        {
+            get
+            {
+                return SaveManager.Folders.IndexOf(m_folderName);
+            }
         }
 
         /// <summary>

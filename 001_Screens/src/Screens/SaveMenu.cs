@@ -290,8 +290,7 @@ namespace Screens
             else
             {
                 s = SaveManager.SceneNames[m_iSelected - 1];
-                // The overwrite passes a fixed 1000 where NewScene passes m_sceneEditor.EndTime.
-                SaveManager.UpdateScene(s, 1000, true);
+                SaveManager.UpdateScene(s, m_sceneEditor.EndTime, true);
             }
 
             // Reached only after a real selection or a typed name; the keyboard path returned

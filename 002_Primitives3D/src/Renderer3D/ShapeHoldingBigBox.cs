@@ -171,9 +171,7 @@ namespace Renderer3D
         }
 
         /// <summary>
-        /// The comparison uses the whole Color, alpha included, so only blocks whose type matches
-        /// colorToReplace's alpha are changed. The replacement's alpha becomes the stored colour's
-        /// alpha while the type array stays as it was.
+        /// Blocks are matched and recoloured by RGB alone; each keeps its type in alpha.
         /// </summary>
         public void ReplaceColor(Color colorToReplace, Color replacement)
         {
@@ -189,9 +187,9 @@ namespace Renderer3D
                 int index = x + y * m_xDim + z * m_yDim * m_xDim;
 
                 Color currentColor = m_boxTransforms[index].Value;
-                if (currentColor == colorToReplace)
+                if (currentColor.ToVector3() == searchColor)
                 {
-                    currentColor = replacement;
+                    currentColor = new Color(replacementColor) { A = currentColor.A };
                     m_boxTransforms[index] = currentColor;
                 }
             }
