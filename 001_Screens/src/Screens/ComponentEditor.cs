@@ -187,6 +187,17 @@ namespace Screens
         }
 
         /// <summary>
+        /// The name the model was last saved or loaded under.
+        /// </summary>
+        public string PropName
+        {
+            get
+            {
+                return m_propName;
+            }
+        }
+
+        /// <summary>
         /// Where the model's folder is now in SaveManager.Folders. The folder is held by name,
         /// because a new folder moves every other one along.
         /// </summary>

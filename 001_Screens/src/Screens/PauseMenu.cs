@@ -174,8 +174,8 @@ namespace Screens
         /// </summary>
         public void SavePropInsta()
         {
-            m_screen.Save(SaveManager.GetPropWriter(m_propName, m_screen.FolderIndex));
-            SaveManager.UpdateProp(m_propName, m_screen.FolderIndex);
+            m_screen.Save(SaveManager.GetPropWriter(m_screen.PropName, m_screen.FolderIndex));
+            SaveManager.UpdateProp(m_screen.PropName, m_screen.FolderIndex);
             Unpause();
         }
 
