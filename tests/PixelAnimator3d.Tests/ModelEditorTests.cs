@@ -42,6 +42,23 @@ namespace PixelAnimator3d.Tests
             TestGame.Press(Keys.Enter);
         }
 
+        /// <summary>
+        /// Names a save in the open keyboard, then runs frames until the editor has written it.
+        /// </summary>
+        private static void Name(string name)
+        {
+            foreach (char c in new string('\b', 20) + name + '\r')
+            {
+                Guide.TypeCharacter(c);
+            }
+            Guide.Update();
+            TestGame.Frame();
+            while (ScreenStorage.PeekScreen() is LoadingTextScreen)
+            {
+                TestGame.Frame();
+            }
+        }
+
         [Fact]
         public void ReplaceColourRecoloursEveryBlockOfThatColourAndKeepsTheirTypes()
         {
@@ -113,11 +130,7 @@ namespace PixelAnimator3d.Tests
             PauseMenu pause = TestGame.Field<PauseMenu>(editor, "m_pause");
             Choose(pause, "Save Model As");
             TestGame.Press(Keys.Enter);
-            foreach (char c in new string('\b', 20) + "Trucks\r")
-            {
-                Guide.TypeCharacter(c);
-            }
-            Guide.Update();
+            Name("Trucks");
             TestGame.Press(Keys.Escape);
             TestGame.Press(Keys.Escape);
             Choose(pause, "Save Model");
@@ -130,6 +143,24 @@ namespace PixelAnimator3d.Tests
             Assert.Same(editor, ScreenStorage.PeekScreen());
             Assert.Equal(new List<string> { "Jeep", "Van" }, SaveManager.PropFiles[cars]);
             Assert.True(SaveManager.IsValidProp("Jeep", SaveManager.Folders.IndexOf("Trucks")));
+
+            // Save Model As Jeep2 in Trucks: Save Model in the same pause menu then saves Jeep2.
+            TestGame.Press(Keys.Tab);
+            pause = TestGame.Field<PauseMenu>(editor, "m_pause");
+            Choose(pause, "Save Model As");
+            TestGame.Press(Keys.Down);
+            TestGame.Press(Keys.Enter);
+            TestGame.Press(Keys.Enter);
+            Name("Jeep2");
+            Choose(pause, "Save Model");
+            while (ScreenStorage.PeekScreen() is LoadingTextScreen)
+            {
+                TestGame.Frame();
+            }
+
+            Assert.Equal(new List<string> { "Jeep2" }, SaveManager.PropFiles[SaveManager.Folders.IndexOf("Trucks")]);
+            Assert.True(SaveManager.IsValidProp("Jeep", SaveManager.Folders.IndexOf("Trucks")));
+            SaveManager.DeleteProp("Jeep2", SaveManager.Folders.IndexOf("Trucks"));
             SaveManager.DeleteProp("Jeep", cars);
             SaveManager.DeleteProp("Van", cars);
             SaveManager.DeleteFolder("Cars");
