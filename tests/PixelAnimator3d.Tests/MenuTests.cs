@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Renderer;
 using Screens;
@@ -66,6 +67,23 @@ namespace PixelAnimator3d.Tests
             TestGame.Press(Keys.Escape);
 
             Assert.Same(menu, ScreenStorage.PeekScreen());
+        }
+
+        [Fact]
+        public void LoadingScreenShowsPleaseWaitOverItsPanel()
+        {
+            Game1 game = TestGame.Start();
+            bool loaded = false;
+            new LoadingTextScreen(new BackdropCubes(game.GraphicsDevice), () => loaded = true, "Loading");
+
+            TestGame.Frame();
+            Color[] pixels = new Color[400 * 40];
+            Point centre = game.GraphicsDevice.Viewport.Bounds.Center;
+            game.GraphicsDevice.GetBackBufferData(new Rectangle(centre.X - 200, centre.Y - 20, 400, 40), pixels, 0, pixels.Length);
+            Assert.Contains(pixels, p => p.R < 60 && p.G < 60 && p.B < 60);
+
+            TestGame.Frame();
+            Assert.True(loaded);
         }
     
         [Theory]

@@ -80,6 +80,29 @@ namespace PixelAnimator3d.Tests
         }
 
         [Fact]
+        public void CameraBeforeTheKeysHoldsTheFirstKeyLeftAfterAnErase()
+        {
+            Game1 game = TestGame.Start();
+            SceneEditor editor = new SceneEditor(game.GraphicsDevice);
+            editor.EditCamera();
+            CameraController camera = TestGame.Field<CameraController>(editor, "m_cam");
+            // RT moves the camera timeline 160 ms a frame and LT back; A keys the camera there.
+            TestGame.Frame(Keys.C);
+            TestGame.Press(Keys.Enter);
+            Hold(3, Keys.C);
+            Hold(10, Keys.W);
+            TestGame.Press(Keys.Enter);
+            Vector3 kept = camera.CamPos;
+
+            // Back on the first key, Y erases it; before the key that is left the camera stays there.
+            Hold(3, Keys.Z);
+            TestGame.Press(Keys.Y);
+            TestGame.Frame(Keys.Z);
+
+            Assert.True(Vector3.Distance(kept, camera.CamPos) < 0.01f);
+        }
+
+        [Fact]
         public void SceneOptionsLengthAndSkyColourReachTheSceneAndItsSavedFile()
         {
             Game1 game = TestGame.Start();

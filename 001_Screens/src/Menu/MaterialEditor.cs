@@ -57,7 +57,7 @@ namespace Menu
                 }
             }
             // Starts at 1 even though the highlight begins on the sliders, so Surface is 1 until
-            // the grid is visited.
+            // a grid cell is chosen.
             m_iSelectedIcon = 1;
        
         }
@@ -126,7 +126,9 @@ namespace Menu
 
                 // Grid indexing is [column][row], matching how the sprites were placed.
                 m_selectedMaterial.Position = m_selectionTypes[m_iXSel][m_iYSel-m_sliders.Count].Position;
-
+                // Index is column plus 4 per grid row: column 2 on the second grid row (m_iYSel 4)
+                // gives 2 + 4 * 1 = 6.
+                m_iSelectedIcon = (m_iXSel + m_selectionTypes.Count * (m_iYSel - m_sliders.Count));
 
             }
             if (ControlManager.PressedButton(ControlManager.ActiveMenuIndex, Buttons.B))
@@ -142,9 +144,6 @@ namespace Menu
             else
             {
                 m_selector.Position = m_selectionTypes[m_iXSel][m_iYSel - m_sliders.Count].Position;
-                // Index is column plus 4 per grid row: column 2 on the second grid row (m_iYSel 4)
-                // gives 2 + 4 * 1 = 6.
-                m_iSelectedIcon = (m_iXSel + m_selectionTypes.Count * (m_iYSel - m_sliders.Count));
             }
             if (ControlManager.PressedDown(ControlManager.ActiveMenuIndex))
             {

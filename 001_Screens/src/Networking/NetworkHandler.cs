@@ -187,7 +187,10 @@ namespace Networking
             }
             else if (type == 5)
             {
-                m_localData.otherUserFilename = reader.ReadString();
+                string requestedName = reader.ReadString();
+                if (!IsPlainName(requestedName))
+                    return;
+                m_localData.otherUserFilename = requestedName;
                 m_localData.otherUserName = sender.Gamertag;
             }
         }

@@ -143,7 +143,7 @@ namespace PixelAnimator3d
 
 		public static void SaveSetting()
 		{
-            IsolatedStorageFile file = IsolatedStorageFile.GetUserStoreForApplication();
+            using IsolatedStorageFile file = IsolatedStorageFile.GetUserStoreForApplication();
 			// OpenOrCreate does not truncate the file. A shorter write than before would leave
 			// stale bytes at the end.
 			BinaryWriter writer=new BinaryWriter(file.OpenFile(SettingsFile,FileMode.OpenOrCreate,FileAccess.Write));

@@ -30,9 +30,9 @@ namespace Screens {
 
         public override void Draw(TimeTracker gameTime) {
             m_back.Draw(gameTime);
+            m_Bg.Draw(gameTime);
             SceneRenderer.DrawStringCentered(fonts.Bold, m_Text, Vector2.Zero, Color.Black, 1000);
             m_bDrewOnce = true;
-            m_Bg.Draw(gameTime);
         }
 
         public override void Update(TimeTracker gameTime) {

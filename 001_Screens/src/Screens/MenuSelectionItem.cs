@@ -41,6 +41,7 @@ namespace Screens
             set
             {
                 m_text = value;
+                Size = m_scale * SceneRenderer.GetStringWidth(fonts.menuFont, m_text);
             }
         }
 
@@ -60,8 +61,8 @@ namespace Screens
                 {
                     m_scale = 1;
                 }
-                // Size is recomputed only while animating, which keeps the layout in step with the
-                // drawn text.
+                // Here Size is recomputed only while animating, which keeps the layout in step with
+                // the drawn text.
                 Size = m_scale * SceneRenderer.GetStringWidth(fonts.menuFont, m_text);
             }
             else if (!IsActivated && m_scale > .6f)

@@ -166,15 +166,15 @@ namespace Screens
         {
             m_song.AddSound(0);
 
-            // Adds five rows for the new sound. Because m_sprsBg.Count is read after each row is
-            // added, the first new row sits one row below the previous last.
+            // Adds five rows for the new sound. m_sprsBg.Count is read after each row is added, so
+            // the row's own index is Count - 1.
             for (int i=0;i<5;i++)
             {
                 m_sprsBg.Add(new List<SpriteInstance>());
                 for (int j=0;j<m_song.NumBars;j++)
                 {
                     m_sprsBg.Last().Add(TextureContainer.GetSprite( "images/whitesquare",
-                        new Microsoft.Xna.Framework.Vector2(-300 + (float)j * 50, -200 + (float)m_sprsBg.Count * 50), 100));
+                        new Microsoft.Xna.Framework.Vector2(-300 + (float)j * 50, -200 + (float)(m_sprsBg.Count - 1) * 50), 100));
                     m_sprsBg.Last().Last().Color = Microsoft.Xna.Framework.Color.Gray;
                     m_sprsBg.Last().Last().FlatColor = true;
                     m_sprsBg.Last().Last().WidthScale = 45;

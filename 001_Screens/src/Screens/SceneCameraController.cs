@@ -310,10 +310,10 @@ namespace Screens
                     {
                         if (i > 0)
                         {
-                            // This picks whichever neighbouring key is closer to the current time.
-                            // On an exact tie it takes the later key, because the comparison is
-                            // strict.
-                            range = (System.Math.Abs(m_keyFrames[i - 1] - range) < System.Math.Abs(m_keyFrames[i] - range)) ? m_keyFrames[i - 1] : m_keyFrames[i];
+                            // This picks whichever neighbouring key is closer to the current time,
+                            // never the sentinel at index 0. On an exact tie it takes the later key,
+                            // because the comparison is strict.
+                            range = (i > 1 && System.Math.Abs(m_keyFrames[i - 1] - range) < System.Math.Abs(m_keyFrames[i] - range)) ? m_keyFrames[i - 1] : m_keyFrames[i];
                             bDone = true;
                             break;
                         }
@@ -464,6 +464,7 @@ namespace Screens
                 m_camPositions.RemoveAt(index);
                 m_YawPitchRollVectors.RemoveAt(index);
                 m_vis.RemoveKey((int)m_vis.CurTime);
+                UpdateFirstLast();
                 UpdateCameraState();
             }
         }

@@ -95,11 +95,11 @@ namespace SoundManagement
         {
             int oldTime = m_iTimer;
             m_iTimer += gameTime.ElapsedMilli;
-            // Wraps the timer by one loop; a frame longer than a whole loop (16*300=4800 ms by
-            // default) would leave it out of range.
+            // Wraps the timer into one loop, also when NumBars has shrunk below it or a frame is
+            // longer than a whole loop (16*300=4800 ms by default).
             if (m_iTimer >= m_numBars * m_speed)
             {
-                m_iTimer -= m_numBars * m_speed;
+                m_iTimer %= m_numBars * m_speed;
             }
             // Notes fire only when the step index changes, e.g. timer 590 to 610 crosses from step
             // 1 to step 2, so each step sounds once.

@@ -423,8 +423,8 @@ namespace Primitives3D
                 if (indexBuffer != null)
                     indexBuffer.Dispose();
 
-                if (m_myEffect != null)
-                    m_myEffect.Dispose();
+                if (instanceVertexBuffer != null)
+                    instanceVertexBuffer.Dispose();
             }
 
         }
@@ -554,7 +554,7 @@ namespace Primitives3D
                 int primitiveCount = indices.Count / 3;
                 // Draws instances.Length copies of the whole index list in one call.
                 device.DrawInstancedPrimitives(PrimitiveType.TriangleList, 0, 0,
-                    vertices.Count, 0, primitiveCount, instances.Length);
+                    vertices.Count > 0 ? vertices.Count : vertices2.Count, 0, primitiveCount, instances.Length);
             }
         }
 

@@ -65,7 +65,7 @@ namespace Renderer3D
         public void AddToDraw(ShapeInstanceHandler h, Matrix view,
             Matrix projection, Vector3 camPos)
         {
-            h.AddRegisteredShape(Matrix.Identity);
+            h.AddRegisteredShape(m_worldTransform);
         }
 
         /// <summary>

@@ -42,6 +42,8 @@ namespace Menu.Tools
             m_spr.Add(ButtonManager.GetButton(t));
             activator.Add(activate);
             button.Add(b);
+            // With more than one button the text is drawn, so the row takes its space again.
+            m_size = new Vector2(250, 30);
         }
 
         public delegate void PressActivator();

@@ -77,6 +77,10 @@ namespace Menu.Tools
         {
             Height -= m_HeldItems[index].Height;
             m_HeldItems.RemoveAt(index);
+            if (m_iInnerIndex >= m_HeldItems.Count && m_iInnerIndex > 0)
+            {
+                m_iInnerIndex = m_HeldItems.Count - 1;
+            }
         }
 
         public override void HandleInput(TimeTracker gameTime)
