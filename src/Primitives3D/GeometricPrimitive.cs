@@ -45,7 +45,7 @@ namespace Primitives3D
         /// Vertices with a per-vertex colour. A primitive fills either this list or vertices, not
         /// both. InitializePrimitive uploads vertices whenever it has any.
         /// </summary>
-        List<VertexPositionNBTTextureColor> vertices2 = new List<VertexPositionNBTTextureColor>();
+        List<VertexPositionNBTTextureColor> coloredVertices = new List<VertexPositionNBTTextureColor>();
 
         /// <summary>
         /// Array of index values
@@ -304,17 +304,13 @@ namespace Primitives3D
         /// </summary>
         protected void AddVertex(Vector3 position, Vector3 normal, Vector3 biNormal, Vector3 tangent, Vector2 textureCoord, Color c)
         {
-            vertices2.Add(new VertexPositionNBTTextureColor(position, normal, biNormal, tangent, textureCoord, c));
+            coloredVertices.Add(new VertexPositionNBTTextureColor(position, normal, biNormal, tangent, textureCoord, c));
         }
         /// <summary>
         /// Adds a new index to the primitive model.
         /// </summary>
         protected void AddIndex(int index)
         {
-            if (index > int.MaxValue)
-            {
-                throw new ArgumentOutOfRangeException("index");
-            }
             indices.Add(index);
         }
         /// <summary>
@@ -326,9 +322,9 @@ namespace Primitives3D
             {
                 // Returns the size of whichever vertex list is being filled. Subclasses use it as
                 // the index of the next vertex added.
-                if (vertices.Count > vertices2.Count)
+                if (vertices.Count > coloredVertices.Count)
                     return vertices.Count;
-                return vertices2.Count;
+                return coloredVertices.Count;
             }
 
         }
@@ -342,7 +338,7 @@ namespace Primitives3D
             // supply images/aaa0 to images/aaa7, whitesquare and checkered. The first normal map
             // follows the style current at the time of the call.
             m_normTex = Renderer.TextureContainer.GetTexture("images/aaa" + (m_iRenderStyle % 8).ToString());
-            m_tex = Renderer.TextureContainer.GetTexture("images/whitesquare"); ;
+            m_tex = Renderer.TextureContainer.GetTexture("images/whitesquare");
             m_myEffect = e;
             m_normTextures = new List<Texture2D>();
             for (int a = 0; a < 8; a++)
@@ -359,9 +355,9 @@ namespace Primitives3D
             m_myLightColor = lightParameter.StructureMembers["color"];
         }
         /// <summary>
-        /// retreive the current effect, likely the BuildingEffect
+        /// Retrieves the effect passed to InitEffect
         /// </summary>
-        /// <returns>Theeffect used for rendering</returns>
+        /// <returns>The effect used for rendering</returns>
         public static Effect GetEffect()
         {
             return m_myEffect;
@@ -371,7 +367,7 @@ namespace Primitives3D
         /// </summary>
         protected void InitializePrimitive(GraphicsDevice graphicsDevice)
         {
-            // Only one list is uploaded: if vertices has any entries, vertices2 is ignored.
+            // Only one list is uploaded: if vertices has any entries, coloredVertices is ignored.
             if (vertices.Count > 0)
             {
                 vertexBuffer = new VertexBuffer(graphicsDevice, typeof(VertexPositionNormalBinormalTangentTexture),
@@ -383,9 +379,9 @@ namespace Primitives3D
             else
             {
                 vertexBuffer = new VertexBuffer(graphicsDevice, typeof(VertexPositionNBTTextureColor),
-              vertices2.Count, BufferUsage.None);
+              coloredVertices.Count, BufferUsage.None);
 
-                vertexBuffer.SetData(vertices2.ToArray());
+                vertexBuffer.SetData(coloredVertices.ToArray());
 
             }
             // These are 32-bit indices, which in XNA 4 need the HiDef profile.
@@ -469,7 +465,7 @@ namespace Primitives3D
                 else
                 {
                     device.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, 0,
-                                             vertices2.Count, 0, primitiveCount);
+                                             coloredVertices.Count, 0, primitiveCount);
                 }
             }
         }
@@ -554,7 +550,7 @@ namespace Primitives3D
                 int primitiveCount = indices.Count / 3;
                 // Draws instances.Length copies of the whole index list in one call.
                 device.DrawInstancedPrimitives(PrimitiveType.TriangleList, 0, 0,
-                    vertices.Count > 0 ? vertices.Count : vertices2.Count, 0, primitiveCount, instances.Length);
+                    vertices.Count > 0 ? vertices.Count : coloredVertices.Count, 0, primitiveCount, instances.Length);
             }
         }
 

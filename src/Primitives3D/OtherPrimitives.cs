@@ -95,9 +95,9 @@ namespace Primitives3D
                 // After the bottom vertex, CurrentVertex is 266. So 265 is the bottom pole, and
                 // 264 - n walks the last ring backwards. At n = 23 the third index wraps back to
                 // 264.
-                AddIndex((ushort)(CurrentVertex - 1));
-                AddIndex((ushort)(CurrentVertex - 2 - n));
-                AddIndex((ushort)(CurrentVertex - 2 - (n + 1) % verticalSegments));
+                AddIndex(CurrentVertex - 1);
+                AddIndex(CurrentVertex - 2 - n);
+                AddIndex(CurrentVertex - 2 - (n + 1) % verticalSegments);
 
 
             }
@@ -113,15 +113,15 @@ namespace Primitives3D
 
                     // first triangle
 
-                    AddIndex((ushort)(i * verticalSegments + nextLongit + 1) );
-                    AddIndex((ushort)(i * verticalSegments + (currentLongit )+ 1));
-                    AddIndex((ushort)((i + 1) * verticalSegments + (currentLongit) + 1));
+                    AddIndex(i * verticalSegments + nextLongit + 1);
+                    AddIndex(i * verticalSegments + currentLongit + 1);
+                    AddIndex((i + 1) * verticalSegments + currentLongit + 1);
 
                     // second triangle
 
-                    AddIndex((ushort)((i + 1) * verticalSegments + nextLongit + 1));
-                    AddIndex((ushort)(i * verticalSegments + nextLongit + 1));
-                    AddIndex((ushort)((i + 1) * verticalSegments + (currentLongit) + 1));
+                    AddIndex((i + 1) * verticalSegments + nextLongit + 1);
+                    AddIndex(i * verticalSegments + nextLongit + 1);
+                    AddIndex((i + 1) * verticalSegments + currentLongit + 1);
                    
 
                 }
@@ -135,8 +135,8 @@ namespace Primitives3D
                 // Fans from the top pole over ring 0 (indices 1 to 24). At n = 23 the last index
                 // wraps to 1.
                 AddIndex(0);
-                AddIndex((ushort)(n + 1));
-                AddIndex((ushort)((n + 1) % verticalSegments + 1));
+                AddIndex(n + 1);
+                AddIndex((n + 1) % verticalSegments + 1);
             }
 
 
@@ -183,8 +183,7 @@ namespace Primitives3D
             float angStep = MathHelper.TwoPi / nSides;
 
 
-            // halfPi is the radius, size / 2, the same value as halfHeight.
-            float halfPi = size / 2;
+            float radius = size / 2;
 
             float BASE_TEX_COORD = 0.5f;
 
@@ -196,8 +195,8 @@ namespace Primitives3D
                 float angle = n * angStep;
 
                 // point
-                xPoint = (float)Math.Cos(angle) * halfPi;
-                zPoint = (float)Math.Sin(angle) * halfPi;
+                xPoint = (float)Math.Cos(angle) * radius;
+                zPoint = (float)Math.Sin(angle) * radius;
                 AddVertex(new Vector3(xPoint, halfHeight, zPoint),
                     Vector3.Up, Vector3.Forward, Vector3.Right, new Vector2(xPoint + BASE_TEX_COORD, zPoint + BASE_TEX_COORD));
 
@@ -220,11 +219,11 @@ namespace Primitives3D
             // 4 faces, 2 that contain 4 normals and 2 optimized
 
 
-            for (ushort i = 0; i < CurrentVertex; i += 4)
+            for (int i = 0; i < CurrentVertex; i += 4)
             {
                 // CurrentVertex stays 96 through this loop, since no vertices are added. The top
                 // cap is fanned from vertex 0, and the step that would wrap back to 0 is skipped.
-                ushort index = (ushort)((i + 4) % CurrentVertex);
+                int index = (i + 4) % CurrentVertex;
 
 
                 if (index != 0)
@@ -235,25 +234,25 @@ namespace Primitives3D
                 }
 
                 // inner face
-                index = (ushort)((i + 5) % CurrentVertex);
+                index = (i + 5) % CurrentVertex;
                 // Wall quad between side n and side n+1. For the last side (i = 92), i+5 and i+6
                 // wrap to 1 and 2, closing the tube.
-                AddIndex((ushort)(i + 1));
-                AddIndex((ushort)(i + 2));
-                AddIndex((index));
+                AddIndex(i + 1);
+                AddIndex(i + 2);
+                AddIndex(index);
 
-                AddIndex((index));
-                AddIndex((ushort)(i + 2));
-                AddIndex((ushort)((i + 6) % CurrentVertex));
+                AddIndex(index);
+                AddIndex(i + 2);
+                AddIndex((i + 6) % CurrentVertex);
 
                 // Outer face
 
-                index = (ushort)((i + 7) % CurrentVertex);
+                index = (i + 7) % CurrentVertex;
                 // Bottom cap fan from vertex 3. It is skipped when i+7 wraps back to 3, at i = 92.
                 if(index != 3){
-                    AddIndex((ushort)(i + 3));
+                    AddIndex(i + 3);
                     AddIndex(3);
-                    AddIndex((index));
+                    AddIndex(index);
 
                 }
             }
@@ -296,26 +295,25 @@ namespace Primitives3D
             // the rim point again with a downward normal for the base. That makes 72 in all.
             int nSides = 24;
             
-            // halfHeight is the base Y, -size/4. The tip is at size + halfHeight, so size 1 gives
-            // a base at -0.25 and a tip at 0.75.
-            float halfHeight = -size/4;
+            // The tip is at size + baseY, so size 1 gives a base at -0.25 and a tip at 0.75.
+            float baseY = -size/4;
 
             float angStep = MathHelper.TwoPi / nSides;
 
 
-            float halfPi = size / 2;
+            float radius = size / 2;
 
             float BASE_TEX_COORD = 0.5f;
 
-            Vector3 topPoint = new Vector3(0, size + halfHeight , 0);
+            Vector3 topPoint = new Vector3(0, size + baseY , 0);
 
 
             for (int n = 0; n < nSides; n++)
             {
                 float angle = n * angStep;
 
-                Vector3 bottomPoint = new Vector3((float)Math.Cos(angle) * halfPi,
-                    halfHeight, (float)Math.Sin(angle) * halfPi);
+                Vector3 bottomPoint = new Vector3((float)Math.Cos(angle) * radius,
+                    baseY, (float)Math.Sin(angle) * radius);
 
 
                 // calculate positions of vertices needed to calculate normal for each side
@@ -323,20 +321,20 @@ namespace Primitives3D
 
                 // Crossing twice gives a normal perpendicular to the slope, pointing out and up.
                 // For size 1 and n = 0 it is about (0.894, 0.447, 0).
-                Vector3 downVec = Vector3.Normalize(Vector3.Cross(Vector3.Cross(vecUp, Vector3.Up), vecUp));
+                Vector3 sideNormal = Vector3.Normalize(Vector3.Cross(Vector3.Cross(vecUp, Vector3.Up), vecUp));
 
                 // need tangent for texture
-                Vector3 tangent1 = Vector3.Normalize(Vector3.Cross(downVec, new Vector3(1, 1, 0)));
-                Vector3 biNormal = Vector3.Normalize(Vector3.Cross(downVec, tangent1));
+                Vector3 tangent1 = Vector3.Normalize(Vector3.Cross(sideNormal, new Vector3(1, 1, 0)));
+                Vector3 biNormal = Vector3.Normalize(Vector3.Cross(sideNormal, tangent1));
 
-                AddVertex(new Vector3(topPoint.X, topPoint.Y, topPoint.Z), downVec, Vector3.Forward,
+                AddVertex(topPoint, sideNormal, Vector3.Forward,
                     Vector3.Right, new Vector2(topPoint.X + BASE_TEX_COORD, topPoint.Z + BASE_TEX_COORD));
 
-                AddVertex(new Vector3(bottomPoint.X, bottomPoint.Y, bottomPoint.Z), downVec, Vector3.Forward,
+                AddVertex(bottomPoint, sideNormal, Vector3.Forward,
                     Vector3.Right,new Vector2(bottomPoint.X + BASE_TEX_COORD, bottomPoint.Z + BASE_TEX_COORD));
 
                 // The base texture mirrors X.
-                AddVertex(new Vector3(bottomPoint.X, bottomPoint.Y, bottomPoint.Z), Vector3.Down, Vector3.Forward, 
+                AddVertex(bottomPoint, Vector3.Down, Vector3.Forward, 
                     Vector3.Right, new Vector2(-bottomPoint.X + BASE_TEX_COORD, bottomPoint.Z + BASE_TEX_COORD));
 
 
@@ -345,22 +343,22 @@ namespace Primitives3D
             // 1 top facing big face
             // 24 side faces
             
-            for (ushort i = 0; i < CurrentVertex; i += 3)
+            for (int i = 0; i < CurrentVertex; i += 3)
             {
                 AddIndex(i);
-                AddIndex((ushort)(i + 1));
+                AddIndex(i + 1);
                 // Side triangle: the tip and rim of side n, then the rim of side n+1. At i = 69,
                 // (i+4) % 72 wraps to 1.
-                AddIndex((ushort)((i + 4) % CurrentVertex));
+                AddIndex((i + 4) % CurrentVertex);
                
-                ushort index = (ushort)((i + 5) % CurrentVertex);
+                int index = (i + 5) % CurrentVertex;
 
 
                 // Base fan from vertex 2. It is skipped when (i+5) % 72 wraps back to 2, at i =
                 // 69.
                 if (index != 2)
                 {
-                    AddIndex((ushort)(i + 2));
+                    AddIndex(i + 2);
                     AddIndex(2);
                     AddIndex(index);
 

@@ -34,10 +34,10 @@ namespace Primitives3D
             // Each step is 15 degrees. The upper loop runs i = 1 to 6, with altitude going from 75
             // degrees down to 0, so it ends on the equator.
             float angle = MathHelper.TwoPi / tess;
-            float height = size / 2;
+            float radius = size / 2;
 
             // The top vertex of the sphere
-            AddVertex(new Vector3(0, height + size / 2, 0), Vector3.Up, Vector3.Up, Vector3.Right, new Vector2(0.5f, 0.5f + height + size / 2));
+            AddVertex(new Vector3(0, radius + size / 2, 0), Vector3.Up, Vector3.Up, Vector3.Right, new Vector2(0.5f, 0.5f + radius + size / 2));
             // Rings of vertices from top to bottom
             for (int i = 1; i <= tess / 4; i++)
             {
@@ -54,10 +54,10 @@ namespace Primitives3D
 
                     // Texture coordinates are the position's X and Y plus 0.5, a flat projection
                     // onto the XY plane. V therefore runs from 0.5 - size to 0.5 + size.
-                    Vector2 textureCoordinate = new Vector2( (rad* height + cen).X , (rad * height + cen).Y) + new Vector2(0.5f, 0.5f);
+                    Vector2 textureCoordinate = new Vector2( (rad* radius + cen).X , (rad * radius + cen).Y) + new Vector2(0.5f, 0.5f);
                     Vector3 radTan = Vector3.Normalize(Vector3.Cross(rad, new Vector3(1f, 1f, 0f)));
                     Vector3 radBitan = Vector3.Normalize(Vector3.Cross(rad, radTan));
-                    AddVertex(rad * height + cen, rad, Vector3.Up, Vector3.Right, textureCoordinate);
+                    AddVertex(rad * radius + cen, rad, Vector3.Up, Vector3.Right, textureCoordinate);
                 }
 
             }
@@ -80,12 +80,12 @@ namespace Primitives3D
 
                     Vector3 radTan = Vector3.Normalize(Vector3.Cross(rad, new Vector3(1f, 1f, 0f)));
                     Vector3 radBitan = Vector3.Normalize(Vector3.Cross(rad, radTan));
-                    AddVertex(rad * height - cen, rad, Vector3.Up, Vector3.Right, new Vector2(0.5f, 0.5f) + new Vector2((rad * height - cen).X, (rad * height - cen).Y));
+                    AddVertex(rad * radius - cen, rad, Vector3.Up, Vector3.Right, new Vector2(0.5f, 0.5f) + new Vector2((rad * radius - cen).X, (rad * radius - cen).Y));
                 }
             }
 			
             // The bottom vertex of the sphere
-		    AddVertex(new Vector3(0, - height - size / 2, 0), Vector3.Down, Vector3.Up, Vector3.Right, new Vector2(0.5f, 0.5f) + new Vector2(0, -height - size / 2));
+		    AddVertex(new Vector3(0, - radius - size / 2, 0), Vector3.Down, Vector3.Up, Vector3.Right, new Vector2(0.5f, 0.5f) + new Vector2(0, -radius - size / 2));
         
             // Create indices for the triangles that make up the surface
            
@@ -96,9 +96,9 @@ namespace Primitives3D
                 // Every vertex exists by now, so CurrentVertex - 1 is the bottom pole and
                 // CurrentVertex - 2 - i walks the last ring backwards. The modulo closes the fan
                 // at the seam.
-                AddIndex((ushort)(CurrentVertex - 1));
-                AddIndex((ushort)(CurrentVertex  - 2 - i));
-			    AddIndex((ushort)(CurrentVertex  - 2 - (i + 1) % tess));
+                AddIndex(CurrentVertex - 1);
+                AddIndex(CurrentVertex - 2 - i);
+			    AddIndex(CurrentVertex - 2 - (i + 1) % tess);
             }
             
             // Rings, from top to bottom
@@ -111,13 +111,13 @@ namespace Primitives3D
                     
                     // Ring i starts at vertex i * tess + 1 because vertex 0 is the top pole. There
                     // are 11 bands joining the 12 rings.
-                    AddIndex((ushort)(i * tess + next + 1));
-                    AddIndex((ushort)(i * tess + j + 1));
-                    AddIndex((ushort)((i + 1) * tess + j + 1));
+                    AddIndex(i * tess + next + 1);
+                    AddIndex(i * tess + j + 1);
+                    AddIndex((i + 1) * tess + j + 1);
 
-                    AddIndex((ushort)((i + 1) * tess + next + 1));
-                    AddIndex((ushort)(i * tess + next + 1));
-                    AddIndex((ushort)((i + 1) * tess + j + 1));
+                    AddIndex((i + 1) * tess + next + 1);
+                    AddIndex(i * tess + next + 1);
+                    AddIndex((i + 1) * tess + j + 1);
                     
                    
                 }
@@ -129,8 +129,8 @@ namespace Primitives3D
             {
 			    // Fan around the top pole over the first ring, vertices 1 to 24.
 			    AddIndex(0);
-			    AddIndex((ushort)(i + 1));
-			    AddIndex((ushort)((i + 1) % tess + 1));
+			    AddIndex(i + 1);
+			    AddIndex((i + 1) % tess + 1);
             }
 
             InitializePrimitive(graphicsDevice);

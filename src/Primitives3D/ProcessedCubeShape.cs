@@ -29,8 +29,7 @@ namespace Primitives3D
                 {
                     for (int z = (int)Math.Floor(b.Min.Z); z < Math.Min(box.ZDim, b.Max.Z + 1); z++)
                     {
-                        byte? typeN = box.GetBlockType(x,y,z);
-                        if (typeN.HasValue)
+                        if (box.GetBlockType(x,y,z).HasValue)
                         {
                             // The explicit conversion from Color? throws if a filled block has no
                             // colour.
@@ -40,28 +39,22 @@ namespace Primitives3D
                             // The edge test runs first so no cell outside the box is read. A face
                             // is kept when it lies on the box edge or its neighbour is empty, so
                             // faces between two filled blocks are never built.
-                            if (x != 0 && box.GetBlockType(x - 1, y, z).HasValue) { }
-                            else { normals.Add(new Vector3(-1, 0, 0)); }
+                            if (x == 0 || !box.GetBlockType(x - 1, y, z).HasValue) { normals.Add(new Vector3(-1, 0, 0)); }
 
-                            if (x != box.XDim - 1 && box.GetBlockType(x + 1, y, z).HasValue) { }
-                            else { normals.Add(new Vector3(1, 0, 0)); }
+                            if (x == box.XDim - 1 || !box.GetBlockType(x + 1, y, z).HasValue) { normals.Add(new Vector3(1, 0, 0)); }
 
-                            if (y != 0 && box.GetBlockType(x, y - 1, z).HasValue) { }
-                            else { normals.Add(new Vector3(0, -1, 0)); }
+                            if (y == 0 || !box.GetBlockType(x, y - 1, z).HasValue) { normals.Add(new Vector3(0, -1, 0)); }
 
-                            if (y != box.YDim - 1 && box.GetBlockType(x, y + 1, z).HasValue) { }
-                            else { normals.Add(new Vector3(0, 1, 0)); }
+                            if (y == box.YDim - 1 || !box.GetBlockType(x, y + 1, z).HasValue) { normals.Add(new Vector3(0, 1, 0)); }
 
-                            if (z != 0 && box.GetBlockType(x, y, z - 1).HasValue) { }
-                            else { normals.Add(new Vector3(0, 0, -1)); }
+                            if (z == 0 || !box.GetBlockType(x, y, z - 1).HasValue) { normals.Add(new Vector3(0, 0, -1)); }
 
-                            if (z != box.ZDim - 1 && box.GetBlockType(x, y, z + 1).HasValue) { }
-                            else { normals.Add(new Vector3(0, 0, 1)); }
+                            if (z == box.ZDim - 1 || !box.GetBlockType(x, y, z + 1).HasValue) { normals.Add(new Vector3(0, 0, 1)); }
 
                             // Block (x,y,z) becomes a unit cube centred on that point, spanning
                             // x-0.5 to x+0.5. An isolated block gives 6 faces (24 vertices, 36
                             // indices); two blocks side by side give 10 faces.
-                            Vector3 pos = new Vector3((float)x,(float)y,(float)z);
+                            Vector3 pos = new Vector3(x, y, z);
                             foreach (Vector3 normal in normals)
                             {
                                 Vector3 side1 = new Vector3(normal.Y, normal.Z, normal.X);

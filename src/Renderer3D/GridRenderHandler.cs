@@ -14,7 +14,7 @@ namespace Renderer3D
         /// Edge length of the main grid, so its block coordinates run 0 to 63 on each axis.
         /// </summary>
         const int DIM = 64;
-        ShapeInstanceHandler m_shapeInstancers;
+        ShapeInstanceHandler m_shapeInstancer;
         /// <summary>
         /// m_bigBoxes[0] is the grid every block call uses. m_otherBoxes hold extracted or created
         /// shapes that are drawn alongside it until removed.
@@ -23,7 +23,7 @@ namespace Renderer3D
         List<ShapeHoldingBigBox> m_otherBoxes;
         public GridRenderHandler(GraphicsDevice gd)
         {
-            m_shapeInstancers = new ShapeInstanceHandler(0,gd);
+            m_shapeInstancer = new ShapeInstanceHandler(0,gd);
             m_bigBoxes = new List<ShapeHoldingBigBox>();
             m_otherBoxes = new List<ShapeHoldingBigBox>();
            
@@ -44,14 +44,12 @@ namespace Renderer3D
 
         public byte? GetBlockType(int x, int y, int z)
         {
-            byte? type = m_bigBoxes[0].GetBlockType(x, y, z);
-            return type;
+            return m_bigBoxes[0].GetBlockType(x, y, z);
         }
 
         public Color? GetBlockColor(int x, int y, int z)
         {
-            Color? type = m_bigBoxes[0].GetBlockColor(x, y, z);
-            return type;
+            return m_bigBoxes[0].GetBlockColor(x, y, z);
         }
         public ShapeHoldingBigBox ExtractShape(Vector3 pos, Vector3 size)
         {
@@ -90,26 +88,26 @@ namespace Renderer3D
 
             // The instance list is rebuilt on every call. Without the clear, shapes collected
             // earlier would be drawn again.
-            m_shapeInstancers.ClearList();
+            m_shapeInstancer.ClearList();
             for (int i = 0; i < m_bigBoxes.Count; i++)
             {
                 
-                m_bigBoxes[i].AddToDraw(m_shapeInstancers, view, projection, camPos);
+                m_bigBoxes[i].AddToDraw(m_shapeInstancer, view, projection, camPos);
             }
             for (int i = 0; i < m_otherBoxes.Count; i++)
             {
 
-                m_otherBoxes[i].AddToDraw(m_shapeInstancers, view, projection, camPos);
+                m_otherBoxes[i].AddToDraw(m_shapeInstancer, view, projection, camPos);
             }
-            m_shapeInstancers.Draw(view,projection,camPos);
+            m_shapeInstancer.Draw(view,projection,camPos);
         }
 
         public void DrawJustCube(Matrix view, Matrix projection,ShapeHoldingBigBox box,Vector3 camPos)
         {
             // This uses the same instance list as Draw, so it replaces whatever Draw collected.
-            m_shapeInstancers.ClearList();
-            box.AddToDraw(m_shapeInstancers, view, projection,camPos);
-            m_shapeInstancers.Draw(view, projection,camPos);
+            m_shapeInstancer.ClearList();
+            box.AddToDraw(m_shapeInstancer, view, projection,camPos);
+            m_shapeInstancer.Draw(view, projection,camPos);
         }
 
 

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Renderer3D;
-
 namespace Renderer3D
 {
     /// <summary>
@@ -21,7 +19,7 @@ namespace Renderer3D
         /// A cell is filled exactly when its entry has a value. Its alpha channel carries the block
         /// type, set in SetBlock.
         /// </summary>
-        Color?[] m_boxTransforms;
+        Color?[] m_boxColors;
         byte[] m_boxTypes;
         Matrix m_worldTransform = Matrix.Identity;
         /// <summary>
@@ -37,7 +35,7 @@ namespace Renderer3D
             m_xDim = (byte)x;
             m_yDim = (byte)y;
             m_zDim = (byte)z;
-            m_boxTransforms = new Color?[x * y * z];
+            m_boxColors = new Color?[x * y * z];
             m_boxTypes = new byte[x * y * z];
         }
 
@@ -80,9 +78,9 @@ namespace Renderer3D
                 return false;
             }
 
-            if (m_boxTransforms[x - 1 + y * m_xDim + z * m_yDim * m_xDim] != null && m_boxTransforms[x + 1 + y * m_xDim + z * m_yDim * m_xDim] != null &&
-                m_boxTransforms[x + (y - 1) * m_xDim + z * m_yDim * m_xDim] != null && m_boxTransforms[x + (y + 1) * m_xDim + z * m_yDim * m_xDim] != null &&
-                m_boxTransforms[x + y * m_xDim + (z - 1) * m_yDim * m_xDim] != null && m_boxTransforms[x + y * m_xDim + (z + 1) * m_yDim * m_xDim] != null)
+            if (m_boxColors[x - 1 + y * m_xDim + z * m_yDim * m_xDim] != null && m_boxColors[x + 1 + y * m_xDim + z * m_yDim * m_xDim] != null &&
+                m_boxColors[x + (y - 1) * m_xDim + z * m_yDim * m_xDim] != null && m_boxColors[x + (y + 1) * m_xDim + z * m_yDim * m_xDim] != null &&
+                m_boxColors[x + y * m_xDim + (z - 1) * m_yDim * m_xDim] != null && m_boxColors[x + y * m_xDim + (z + 1) * m_yDim * m_xDim] != null)
             {
                 return true;
             }
@@ -105,25 +103,25 @@ namespace Renderer3D
                 return false;
             }
 
-            if (m_boxTransforms[(x) + (y) * m_xDim + z * m_yDim * m_xDim].HasValue)
+            if (m_boxColors[x + y * m_xDim + z * m_yDim * m_xDim].HasValue)
             {
-                Color colo = m_boxTransforms[(x) + (y) * m_xDim + z * m_yDim * m_xDim].Value;
-                if (color.R != colo.R ||
-                    color.G != colo.G || color.B != colo.B)
+                Color oldColor = m_boxColors[x + y * m_xDim + z * m_yDim * m_xDim].Value;
+                if (color.R != oldColor.R ||
+                    color.G != oldColor.G || color.B != oldColor.B)
                 {
-                    m_boxTypes[(x) + (y) * m_xDim + z * m_yDim * m_xDim] = type;
+                    m_boxTypes[x + y * m_xDim + z * m_yDim * m_xDim] = type;
                     // The type is packed into alpha, so callers get it back through GetBlockColor.
                     color.A = type;
-                    m_boxTransforms[(x) + (y) * m_xDim + z * m_yDim * m_xDim] = color;
+                    m_boxColors[x + y * m_xDim + z * m_yDim * m_xDim] = color;
                     return true;
                 }
                 return false;
             }
             else
             {
-                m_boxTypes[(x) + (y) * m_xDim + z * m_yDim * m_xDim] = type;
+                m_boxTypes[x + y * m_xDim + z * m_yDim * m_xDim] = type;
                 color.A = type;
-                m_boxTransforms[(x) + (y) * m_xDim + z * m_yDim * m_xDim] = color;
+                m_boxColors[x + y * m_xDim + z * m_yDim * m_xDim] = color;
                 m_registeredBlocks.Add(new byte3((byte)x, (byte)y, (byte)z));
                 return true;
             }
@@ -153,7 +151,7 @@ namespace Renderer3D
         /// </summary>
         public byte? GetBlockType(int x, int y, int z)
         {
-            if (m_boxTransforms[x + y * m_xDim + z * m_yDim * m_xDim].HasValue)
+            if (m_boxColors[x + y * m_xDim + z * m_yDim * m_xDim].HasValue)
             {
                 return m_boxTypes[x + y * m_xDim + z * m_yDim * m_xDim];
             }
@@ -163,9 +161,9 @@ namespace Renderer3D
         public Color? GetBlockColor(int x, int y, int z)
         {
             int index = x + y * m_xDim + z * m_yDim * m_xDim;
-            if (m_boxTransforms[index].HasValue)
+            if (m_boxColors[index].HasValue)
             {
-                return m_boxTransforms[index].Value;
+                return m_boxColors[index].Value;
             }
             return null;
         }
@@ -186,11 +184,11 @@ namespace Renderer3D
 
                 int index = x + y * m_xDim + z * m_yDim * m_xDim;
 
-                Color currentColor = m_boxTransforms[index].Value;
+                Color currentColor = m_boxColors[index].Value;
                 if (currentColor.ToVector3() == searchColor)
                 {
                     currentColor = new Color(replacementColor) { A = currentColor.A };
-                    m_boxTransforms[index] = currentColor;
+                    m_boxColors[index] = currentColor;
                 }
             }
         }
@@ -202,7 +200,7 @@ namespace Renderer3D
         /// </summary>
         public void ClearArea(int minX, int maxX, int minY, int maxY, int minZ, int maxZ)
         {
-            List<bool> swap = new List<bool>(this.m_registeredBlocks.Count);
+            List<bool> isRemoved = new List<bool>(this.m_registeredBlocks.Count);
             int deleteCounter = 0;
 
             for (int i = 0; i < this.m_registeredBlocks.Count; i++)
@@ -215,40 +213,38 @@ namespace Renderer3D
                     y >= minY && y <= maxY &&
                     z >= minZ && z <= maxZ)
                 {
-                    m_boxTransforms[x + y * m_xDim + z * m_yDim * m_xDim] = null;
-                    swap.Add(true);
+                    m_boxColors[x + y * m_xDim + z * m_yDim * m_xDim] = null;
+                    isRemoved.Add(true);
                     deleteCounter++;
                 }
                 else
                 {
-                    swap.Add(false);
+                    isRemoved.Add(false);
                 }
             }
 
-            int l, g; 
-            l = 0;
-            g = m_registeredBlocks.Count - 1;
+            int l = 0;
+            int g = m_registeredBlocks.Count - 1;
 
             // l scans forward for a slot to remove and g scans backward for an entry to keep. When
             // both are found, the kept entry overwrites the removed one. This leaves all kept
             // entries in the first Count - deleteCounter slots.
             while (l < g)
             {
-                if (!swap[l])
+                if (!isRemoved[l])
                 {
                     l++;
                     continue;
                 }
-                else if (swap[g])
+                else if (isRemoved[g])
                 {
                     g--;
                     continue;
                 }
                 else
                 {
-                    swap[l] = false;
-                    swap[g] = true;
-                    swap[l] = swap[g];
+                    isRemoved[l] = false;
+                    isRemoved[g] = true;
                     m_registeredBlocks[l] = m_registeredBlocks[g];
                     l++;
                     g--;
@@ -264,18 +260,16 @@ namespace Renderer3D
         public bool ClearBlock(int x, int y, int z)
         {
             byte type = m_boxTypes[x + y * m_xDim + z * m_yDim * m_xDim];
-            Color? colo = m_boxTransforms[x + y * m_xDim + z * m_yDim * m_xDim];
-            if (colo.HasValue)
+            if (m_boxColors[x + y * m_xDim + z * m_yDim * m_xDim].HasValue)
             {
-                byte3 p = new byte3((byte)x, (byte)y, (byte)z);
-                m_registeredBlocks.Remove(p);
-                m_boxTransforms[x + y * m_xDim + z * m_yDim * m_xDim] = null;
+                m_registeredBlocks.Remove(new byte3((byte)x, (byte)y, (byte)z));
+                m_boxColors[x + y * m_xDim + z * m_yDim * m_xDim] = null;
                 return true;
             }
             return false;
         }
 
-        public void SetworldMatrix(Matrix m)
+        public void SetWorldMatrix(Matrix m)
         {
             m_worldTransform = m;
         }
@@ -339,7 +333,7 @@ namespace Renderer3D
         public ShapeHoldingBigBox ExtractShape(BoundingBox b)
         {
             return this.ExtractShape(b.Min, b.Max - b.Min + 
-                new Vector3(1, 1, 1));
+                Vector3.One);
         }
 
         /// <summary>

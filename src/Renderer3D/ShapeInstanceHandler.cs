@@ -16,13 +16,13 @@ namespace Renderer3D
         private GeometricPrimitive m_drawShape;
         private byte m_typeId;
         private List<Matrix> m_transforms;
-        private Color c;
+        private Color m_color;
         
         public ShapeInstanceHandler(byte typeId, GraphicsDevice d)
         {
             m_typeId = typeId;
             m_drawShape = new CubePrimitive(d, 1);
-            c = new Color(RandomGen.GetRandInt(0, 256), RandomGen.GetRandInt(0, 256), RandomGen.GetRandInt(0, 256));
+            m_color = new Color(RandomGen.GetRandInt(0, 256), RandomGen.GetRandInt(0, 256), RandomGen.GetRandInt(0, 256));
             m_transforms = new List<Matrix>();
         }
         /// <summary>

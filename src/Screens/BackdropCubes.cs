@@ -87,7 +87,7 @@ namespace Screens
             GeometricPrimitive.DiffusePower = 10;
             GeometricPrimitive.SpecularPow = 1;
             GeometricPrimitive.SpecularIntensity = 5;
-            GeometricPrimitive.RenderStyle = 1;
+            GeometricPrimitive.RenderStyle = (int)Primitives3D.RenderStyle.WalkWay;
             GeometricPrimitive.LightColor = Color.LightGoldenrodYellow;
         }
         public void Update(TimeTracker gameTime)

@@ -114,7 +114,7 @@ namespace Screens
             GeometricPrimitive.DiffusePower = 7;
             GeometricPrimitive.SpecularPow = 30;
             GeometricPrimitive.SpecularIntensity = 2;
-            GeometricPrimitive.RenderStyle = 1;
+            GeometricPrimitive.RenderStyle = (int)Primitives3D.RenderStyle.WalkWay;
             GeometricPrimitive.LightColor = new Color((Color.Gray.ToVector3() + Color.White.ToVector3()) / 2);
         }
 

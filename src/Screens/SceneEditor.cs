@@ -99,7 +99,7 @@ namespace Screens
             GeometricPrimitive.SpecularIntensity = 3;
             GeometricPrimitive.SpecularPow = 15;
             GeometricPrimitive.DiffusePower = 7;
-            GeometricPrimitive.RenderStyle = 1;
+            GeometricPrimitive.RenderStyle = (int)Primitives3D.RenderStyle.WalkWay;
         }
 
         /// <summary>

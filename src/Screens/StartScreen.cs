@@ -57,7 +57,7 @@ namespace Screens {
             }
             // The translation of half of each dimension times the scale centres the logo before
             // the wobble rotations are applied.
-            m_title.Frames[0].SetworldMatrix(
+            m_title.Frames[0].SetWorldMatrix(
                 Matrix.CreateScale(scale)*
                 Matrix.CreateTranslation(
                     -scale*(float) m_title.XDim/2f,
