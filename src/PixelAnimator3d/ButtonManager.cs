@@ -10,11 +10,11 @@ namespace PixelAnimator3d
 			return GetButton(t,false);
 		}
 
-		private static SpriteInstance GetIt(int i,bool isBig)
+		private static SpriteInstance GetStripIcon(int i,bool isBig)
 		{
 			// Icons sit in one row of 30x30 cells on a 31 px pitch, with a 1 px gutter. Index 3
 			// starts at x = 3*31+1 = 94.
-			Rectangle r=new Rectangle((int)(i*31)+1,1,30,30);
+			Rectangle r=new Rectangle(i*31+1,1,30,30);
 			string loc="images/BP3_SSTRIP_32";
 
 			if(isBig)
@@ -36,20 +36,20 @@ namespace PixelAnimator3d
 			// used.
 			switch (t)
 			{
-				case BUTTON_TYPES.A: return GetIt(0,isBig);
-				case BUTTON_TYPES.B: return GetIt(1,isBig);
-				case BUTTON_TYPES.X: return GetIt(2,isBig);
-				case BUTTON_TYPES.Y: return GetIt(3,isBig);
-				case BUTTON_TYPES.LS: return GetIt(5,isBig);
-				case BUTTON_TYPES.RS: return GetIt(4,isBig);
-				case BUTTON_TYPES.DPAD_LR: return GetIt(13,isBig);
-				case BUTTON_TYPES.DPAD_UD: return GetIt(14,isBig);
-				case BUTTON_TYPES.RB: return GetIt(7,isBig);
-				case BUTTON_TYPES.LB: return GetIt(8,isBig);
-				case BUTTON_TYPES.RT: return GetIt(9,isBig);
-				case BUTTON_TYPES.LT: return GetIt(10,isBig);
-				case BUTTON_TYPES.BACK: return GetIt(11,isBig);
-				case BUTTON_TYPES.START: return GetIt(12,isBig);
+				case BUTTON_TYPES.A: return GetStripIcon(0,isBig);
+				case BUTTON_TYPES.B: return GetStripIcon(1,isBig);
+				case BUTTON_TYPES.X: return GetStripIcon(2,isBig);
+				case BUTTON_TYPES.Y: return GetStripIcon(3,isBig);
+				case BUTTON_TYPES.LS: return GetStripIcon(5,isBig);
+				case BUTTON_TYPES.RS: return GetStripIcon(4,isBig);
+				case BUTTON_TYPES.DPAD_LR: return GetStripIcon(13,isBig);
+				case BUTTON_TYPES.DPAD_UD: return GetStripIcon(14,isBig);
+				case BUTTON_TYPES.RB: return GetStripIcon(7,isBig);
+				case BUTTON_TYPES.LB: return GetStripIcon(8,isBig);
+				case BUTTON_TYPES.RT: return GetStripIcon(9,isBig);
+				case BUTTON_TYPES.LT: return GetStripIcon(10,isBig);
+				case BUTTON_TYPES.BACK: return GetStripIcon(11,isBig);
+				case BUTTON_TYPES.START: return GetStripIcon(12,isBig);
 
 				// Buttons without an icon give null, so callers must check the result before
 				// drawing it.

@@ -86,12 +86,12 @@ namespace PixelAnimator3d
             m_updateTime = new TimeTracker();
             m_drawTime = new TimeTracker();
 
-		    Microsoft.Xna.Framework.Graphics.Effect m_model = Content.Load<Effect>("InstancedModel");
+		    Effect instancedEffect = Content.Load<Effect>("InstancedModel");
 
             // Textures and the shared effect are set up before anything that may request sprites,
             // such as the start screen created below.
             TextureContainer.Initialize(GraphicsDevice,Content);
-            Primitives3D.GeometricPrimitive.InitEffect(m_model);
+            Primitives3D.GeometricPrimitive.InitEffect(instancedEffect);
 
 
 
@@ -179,8 +179,7 @@ namespace PixelAnimator3d
         
         
         
-             int effectMode = SceneRenderer.GetEffectMode();
-            SceneRenderer.SetEffect(effectMode);
+            SceneRenderer.SetEffect(SceneRenderer.GetEffectMode());
 
             // The scene is rendered after its effect mode is applied, and particles are drawn
             // before EndRendering so they join the same pass.

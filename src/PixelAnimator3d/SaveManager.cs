@@ -285,14 +285,7 @@ namespace PixelAnimator3d
         public static bool IsFolderEmpty(string folderName)
         {
             // An unknown folder name gives index -1 and the lookup throws.
-            if (PropFiles[Folders.IndexOf(folderName)].Count == 0)
-            {
-                return true;
-            }
-            else
-            {
-                return false;
-            }
+            return PropFiles[Folders.IndexOf(folderName)].Count == 0;
         }
         public static void DeleteFolder(string folderName)
         {
@@ -563,29 +556,29 @@ namespace PixelAnimator3d
             return "props/"+ folderName+"-"+filename;
         }
 
-        public static bool IsValidProp(string s, int folderInd)
+        public static bool IsValidProp(string propName, int folderInd)
         {
             // Valid here means the name is free: true when no file exists at that path.
-            return !m_file.FileExists(GeneratePropFilePath(folderInd, s));
+            return !m_file.FileExists(GeneratePropFilePath(folderInd, propName));
         }
 
-        public static bool IsValidDownloadedProp(string sendertag, string sceneName, string s,string folder)
+        public static bool IsValidDownloadedProp(string sendertag, string sceneName, string propName,string folder)
         {
-            return !m_file.FileExists(GenerateDownloadedPropFilePath(sendertag, sceneName,folder, s));
+            return !m_file.FileExists(GenerateDownloadedPropFilePath(sendertag, sceneName,folder, propName));
         }
-        public static bool IsValidScene(string s)
+        public static bool IsValidScene(string sceneName)
         {
-            return !m_file.FileExists(GenerateSceneFilePath(s));
+            return !m_file.FileExists(GenerateSceneFilePath(sceneName));
         }
 
-        public static bool IsValidFolder(string s)
+        public static bool IsValidFolder(string folderName)
         {
             // Folder names are compared case-insensitively, so "Trees" and "trees" cannot both
             // exist.
-            s = s.ToLowerInvariant();
+            folderName = folderName.ToLowerInvariant();
             for (int i = 0; i < Folders.Count; i++)
             {
-                if (Folders[i].ToLowerInvariant().Equals(s))
+                if (Folders[i].ToLowerInvariant().Equals(folderName))
                 {
                     return false;
                 }

@@ -82,7 +82,7 @@ namespace SceneComponents
             }
             else
             {
-                for (int l = 0; l < frameCount; l++)
+                for (int frameIndex = 0; frameIndex < frameCount; frameIndex++)
                 {
                     m_frames.Add(new ShapeHoldingBigBox(frameWidth, frameHeight, frameDepth));
                     // Safe from overflow because the header check capped the product at
@@ -121,7 +121,7 @@ namespace SceneComponents
 
                         // The slot must exist before OptimizeFrame assigns by index.
                         m_framesOpt.Add(null);
-                        OptimizeFrame(l, false);
+                        OptimizeFrame(frameIndex, false);
                     }
                 }
             }
@@ -246,19 +246,19 @@ namespace SceneComponents
             byte shapeId = 0;
             Color? color = null;
 
-            for (int l = 0; l < frame.ZDim; l++)
+            for (int z = 0; z < frame.ZDim; z++)
             {
-                for (int j = 0; j < frame.YDim; j++)
+                for (int y = 0; y < frame.YDim; y++)
                 {
-                    for (int i = 0; i < frame.XDim; i++)
+                    for (int x = 0; x < frame.XDim; x++)
                     {
-                        byte? currShapeId = frame.GetBlockType(i, j, l);
+                        byte? currShapeId = frame.GetBlockType(x, y, z);
                         byte newShapeId = 0;
                         Color col = default(Color);
                         if (currShapeId != null)
                         {
                             newShapeId = (byte)(currShapeId.Value + 1);
-                            col = frame.GetBlockColor(i, j, l).Value;
+                            col = frame.GetBlockColor(x, y, z).Value;
                         }
 
                         // A run continues only while both the type and the colour match; empty

@@ -126,7 +126,6 @@ namespace SceneComponents
             m_curPos = new Vector3();
             m_curRot = new Vector3();
             m_curScale = 1.0f;
-            int numEntries;
             // Keyframe times
             m_times = new List<int>();
             // Keyframe positions
@@ -228,7 +227,7 @@ namespace SceneComponents
             m_startTime = reader.ReadInt32();
             m_endTime = reader.ReadInt32();
             // Read in keyframe data
-            numEntries = reader.ReadInt32();
+            int numEntries = reader.ReadInt32();
             // Each keyframe entry is one int and seven floats
             if (numEntries < 0 || (reader.BaseStream.CanSeek &&
                 (long)numEntries * 32 > reader.BaseStream.Length - reader.BaseStream.Position))
@@ -691,8 +690,7 @@ namespace SceneComponents
         /// </summary>
         public float? RayCollides(Ray r)
         {
-            Vector3 propDim = PropDim;
-            Vector3 scaledDim = m_curScale * propDim;
+            Vector3 scaledDim = m_curScale * PropDim;
             // The ray is moved into the prop's local space, so an axis-aligned box centred on the
             // origin can be tested against it.
             Matrix m = Matrix.Invert(Matrix.CreateFromYawPitchRoll(m_curRot.X, m_curRot.Y, m_curRot.Z));
@@ -702,8 +700,7 @@ namespace SceneComponents
             r.Position = r.Position - m_curPos;
             r.Position = Vector3.Transform(r.Position, m);
             r.Direction = Vector3.Transform(r.Direction, m);
-            float? ret = boundingBox.Intersects(r);
-            return ret;
+            return boundingBox.Intersects(r);
         }
 
         /// <summary>
@@ -722,7 +719,7 @@ namespace SceneComponents
                     // The frame index cycles through the frames. For example, 1.5 s at a
                     // FrameWaitTime of 0.5 with speed 1 gives frame 3, taken modulo the frame
                     // count.
-                    AnimFrame = (int)((float)(totalTime / 1000.0f) / (m_animManagement.FrameWaitTime / m_speedScaler)) %
+                    AnimFrame = (int)((totalTime / 1000.0f) / (m_animManagement.FrameWaitTime / m_speedScaler)) %
             m_animManagement.Frames.Count;
                     if (m_reversed)
                     {
@@ -757,10 +754,10 @@ namespace SceneComponents
                     Vector3 pos = m_positions[index] * (1 - delta) + m_positions[index + 1] * delta;
                     Vector3 rot = m_rotations[index] * (1 - delta) + m_rotations[index + 1] * delta;
                     float scale = m_scales[index] * (1 - delta) + m_scales[index + 1] * delta;
-                    Matrix toSkeletonCenter = Matrix.CreateTranslation(-propDim.X / 2.0f, -propDim.Y / 2.0f, -propDim.Z / 2.0f);
+                    Matrix toPropCenter = Matrix.CreateTranslation(-propDim.X / 2.0f, -propDim.Y / 2.0f, -propDim.Z / 2.0f);
                     // The prop is centred on its middle before being scaled and rotated, so it
                     // turns about its centre rather than a corner.
-                    Matrix transform = toSkeletonCenter * Matrix.CreateScale(scale) * Matrix.CreateFromYawPitchRoll(rot.X, rot.Y, rot.Z) * Matrix.CreateTranslation(pos);
+                    Matrix transform = toPropCenter * Matrix.CreateScale(scale) * Matrix.CreateFromYawPitchRoll(rot.X, rot.Y, rot.Z) * Matrix.CreateTranslation(pos);
                     WorldMatrix = transform;
                     m_curRot = rot;
                     m_curPos = pos;

@@ -13,12 +13,9 @@ namespace SceneComponents
 
         public int Compare(AnimComponentInstance x, AnimComponentInstance y)
         {
-            float distA, distB;
-
-            Vector3 diff = x.GetPosition() - CamPos;
             // Squared lengths keep the same order as distances without a square root.
-            distA = diff.LengthSquared();
-            distB = (y.GetPosition() - CamPos).LengthSquared();
+            float distA = (x.GetPosition() - CamPos).LengthSquared();
+            float distB = (y.GetPosition() - CamPos).LengthSquared();
 
             if (distA > distB)
             {

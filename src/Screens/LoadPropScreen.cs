@@ -113,10 +113,9 @@ namespace Screens
             // SaveManager.Folders.Count, and that is what RealLoad passes on as the folder index.
             if(selFolder)
             {
-                SpriteInstance spr;
                 List<string> text = new List<string>();
                 text.Add("Sample Models");
-                spr = TextureContainer.GetSprite("images/foldericon", Vector2.Zero, 1000f);
+                SpriteInstance spr = TextureContainer.GetSprite("images/foldericon", Vector2.Zero, 1000f);
                 spr.FlatColor = true;
                 m_iconImageButtons.Add(new ImageDescriptionItem(spr, text, new MenuAction(Load)));
             }

@@ -48,9 +48,9 @@ namespace Screens
             readList.Add("Space Flying Freestylin");
             readList.Add("Zombies");
             readList.Add("GameDev At Work");
-            for (int a = 0; a < readList.Count; a++)
+            for (int i = 0; i < readList.Count; i++)
             {
-                m_iconImageButtons.Add(new BasicTextMenuItem(readList[a],
+                m_iconImageButtons.Add(new BasicTextMenuItem(readList[i],
                                                     new MenuAction(Load)));
             }
             m_iconImageButtons.Add(new BasicTextMenuItem("Cancel", new MenuAction(Return)));
@@ -86,19 +86,19 @@ namespace Screens
             // Scrolls the list up once the selection goes past the third row; e.g. index 5 shifts
             // it up by three rows. Before that, the offset is clamped to 0.
             drawOffset += new Vector2(0, Math.Min(0, -(m_iIndex - 2) * m_iconImageButtons[0].Size.Y));
-            for (int a = 0; a < m_iconImageButtons.Count; a++)
+            for (int i = 0; i < m_iconImageButtons.Count; i++)
             {
-                m_iconImageButtons[a].Draw(gameTime, drawOffset);
-                drawOffset += new Vector2(0, m_iconImageButtons[a].Size.Y);
+                m_iconImageButtons[i].Draw(gameTime, drawOffset);
+                drawOffset += new Vector2(0, m_iconImageButtons[i].Size.Y);
             }
         }
 
         public override void Update(TimeTracker gameTime)
         {
             m_cubes.Update(gameTime);
-            for (int a = 0; a < m_iconImageButtons.Count; a++)
+            for (int i = 0; i < m_iconImageButtons.Count; i++)
             {
-                m_iconImageButtons[a].Update(gameTime);
+                m_iconImageButtons[i].Update(gameTime);
             }
         }
         /// <summary>

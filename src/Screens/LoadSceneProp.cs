@@ -24,7 +24,7 @@ namespace Screens
         public LoadSceneProp(bool selFolder, int folderSelected, SceneEditor screen, BackdropCubes cubes)
             : base(false, false, false)
         {
-            m_bg = TextureContainer.GetSprite("images/menuBg", new Vector2(0.0f, 0.0f), 100.0f);
+            m_bg = TextureContainer.GetSprite("images/menuBg", Vector2.Zero, 100.0f);
             m_bg.SurfaceScale = new Vector2(850.0f, 800.0f);
             m_bg.FlatColor = true;
 
@@ -35,11 +35,11 @@ namespace Screens
 
             m_iIndex = 0;
 
-            List<string> folders;
+            List<string> names;
             m_bSelectingFolder = selFolder;
             if (selFolder)
             {
-                folders = SaveManager.Folders;
+                names = SaveManager.Folders;
             }
             else
             {
@@ -47,36 +47,36 @@ namespace Screens
                 // from disk rather than from SaveManager.
                 if (folderSelected >= SaveManager.PropFiles.Count)
                 {
-                    folders = new List<string>();
+                    names = new List<string>();
                     string[] files = System.IO.Directory.GetFiles("Sample Props");
                     for (int i = 0; i < files.Length; i++)
                     {
                         // The "Sample Props\" prefix is stripped so the item shows the bare file
                         // name. RealLoad later passes this text on as the prop name.
-                        folders.Add(files[i].Substring("Sample Props\\".Length));
+                        names.Add(files[i].Substring("Sample Props\\".Length));
                     }
                 }
                 else
                 {
-                    folders = SaveManager.PropFiles[folderSelected];
+                    names = SaveManager.PropFiles[folderSelected];
                 }
             }
 
-            for (int i = 0; i < folders.Count; i++)
+            for (int i = 0; i < names.Count; i++)
             {
                 List<string> words = new List<string>();
-                words.Add(folders[i]);
+                words.Add(names[i]);
                 SpriteInstance image;
                 if (selFolder)
                 {
-                    image = TextureContainer.GetSprite("images/foldericon", new Vector2(0.0f, 0.0f), 1000);
+                    image = TextureContainer.GetSprite("images/foldericon", Vector2.Zero, 1000);
                     // FolderCreationTime is read by the same index as Folders, so the two lists
                     // must stay in step.
                     words.Add("Created: " + SaveManager.FolderCreationTime[i].ToString());
                 }
                 else
                 {
-                    image = TextureContainer.GetSprite("images/propicon", new Vector2(0.0f, 0.0f), 1000);
+                    image = TextureContainer.GetSprite("images/propicon", Vector2.Zero, 1000);
                     // Sample props get no "Last Changed" line because they have no entry in
                     // PropFileModTimes.
                     if (folderSelected < SaveManager.PropFiles.Count)
@@ -87,13 +87,13 @@ namespace Screens
                 image.FlatColor = true;
                 m_iconImageButtons.Add(new ImageDescriptionItem(image, words, new MenuAction(Load)));
             }
-            // Appended after every saved folder, so its index equals folders.Count. RealLoad
+            // Appended after every saved folder, so its index equals names.Count. RealLoad
             // passes that index on, and it reads as the sample set.
             if (selFolder)
             {
                 List<string> words = new List<string>();
                 words.Add("Sample Models");
-                SpriteInstance image = TextureContainer.GetSprite("images/foldericon", new Vector2(0.0f,0.0f), 1000);
+                SpriteInstance image = TextureContainer.GetSprite("images/foldericon", Vector2.Zero, 1000);
                 image.FlatColor = true;
                 m_iconImageButtons.Add(new ImageDescriptionItem(image, words, new MenuAction(Load)));
             }
@@ -137,7 +137,7 @@ namespace Screens
             if (m_bSelectingFolder)
             {
                 // The selected row index becomes the folder index of the next screen. Picking
-                // "Sample Models" passes folders.Count.
+                // "Sample Models" passes SaveManager.Folders.Count.
                 new LoadSceneProp(false, m_iIndex, m_screen, m_cubes);
             }
             else
