@@ -31,7 +31,7 @@ namespace Networking
 
         //for in-bound data
         public bool receivingFile;
-        public bool sendingReceieveRequest;
+        public bool sendingReceiveRequest;
         public string requestingSendFile;
 
         //what is the game currently waiting on from the other side

@@ -72,7 +72,7 @@ namespace Networking
             m_localData.SceneSending = null;
             m_localData.sendingData = false;
             m_localData.sendingDataHeader = false;
-            m_localData.sendingReceieveRequest = false;
+            m_localData.sendingReceiveRequest = false;
             m_localData.TotalSize = 0;
         }
 
@@ -206,7 +206,7 @@ namespace Networking
             if (!m_localData.receivingFile)
             {
                 m_localData.receivingFile = true;
-                m_localData.sendingReceieveRequest = true;
+                m_localData.sendingReceiveRequest = true;
             }
         }
 
@@ -229,9 +229,9 @@ namespace Networking
                 BinaryReader reader = SaveManager.GetSceneReader(m_localData.SceneSending);
                 int sizeOfScene = (int)reader.BaseStream.Length;
                 List<string> filenames = new List<string>();
-                List<string> foldername = new List<string>();
-                int blank = 0;
-                Screens.SceneEditor.ReadSceneTransferData(reader, filenames, foldername, ref blank);
+                List<string> foldernames = new List<string>();
+                int version = 0;
+                Screens.SceneEditor.ReadSceneTransferData(reader, filenames, foldernames, ref version);
                 reader.Close();
 
                 m_localData.fileSizes = new List<int>();
@@ -240,14 +240,14 @@ namespace Networking
                 writer.Write(filenames.Count);
                 for (int i = 0; i < filenames.Count; i++)
                 {
-                    BinaryReader propReader = SaveManager.GetPropReader(filenames[i], SaveManager.Folders.IndexOf(foldername[i]));
+                    BinaryReader propReader = SaveManager.GetPropReader(filenames[i], SaveManager.Folders.IndexOf(foldernames[i]));
                     int sizeOfProp = (int)propReader.BaseStream.Length;
                     propReader.Close();
 
                     m_localData.fileSizes.Add(sizeOfProp);
-                    m_localData.filesToTransfer.Add(SaveManager.GeneratePropFilePath(foldername[i], filenames[i]));
+                    m_localData.filesToTransfer.Add(SaveManager.GeneratePropFilePath(foldernames[i], filenames[i]));
                     writer.Write(filenames[i]);
-                    writer.Write(foldername[i]);
+                    writer.Write(foldernames[i]);
                     writer.Write(sizeOfProp);
                 }
                 m_localData.fileSizes.Add(sizeOfScene);
@@ -301,9 +301,9 @@ namespace Networking
                     }
                 }
             }
-            else if (m_localData.sendingReceieveRequest)
+            else if (m_localData.sendingReceiveRequest)
             {
-                m_localData.sendingReceieveRequest = false;
+                m_localData.sendingReceiveRequest = false;
                 if (IsHost)
                 {
                     writer.Write((byte)4);
@@ -346,7 +346,7 @@ namespace Networking
 
         public static void Update(bool forceSignIn)
         {
-            if ((m_networkSession == null) && forceSignIn == true)
+            if ((m_networkSession == null) && forceSignIn)
             {
                 if (Gamer.SignedInGamers.Count == 0)
                 {
@@ -408,11 +408,8 @@ namespace Networking
             // Refresh our available games
             try
             {
-                AvailableNetworkSessionCollection availableSessions =
-                    NetworkSession.Find(AVAILTYPE,
+                m_availableSessions = NetworkSession.Find(AVAILTYPE,
                         GetGamers(), null);
-
-                m_availableSessions = availableSessions;
             }
             catch (Exception)
             {
@@ -581,8 +578,8 @@ namespace Networking
 
         public static string OpenCounts(int i)
         {
-            int openCounts = m_availableSessions[i].CurrentGamerCount + m_availableSessions[i].OpenPublicGamerSlots;
-            return m_availableSessions[i].CurrentGamerCount + "/" + openCounts;
+            int totalSlots = m_availableSessions[i].CurrentGamerCount + m_availableSessions[i].OpenPublicGamerSlots;
+            return m_availableSessions[i].CurrentGamerCount + "/" + totalSlots;
         }
 
         #region Session Event Handlers

@@ -253,12 +253,12 @@ namespace Screens
         {
             m_back.Draw(gameTime);
             m_bg.Draw(gameTime);
-            List<PlayerGameData> foo = NetworkHandler.PlayerData;
-            for (int a = 0; a < foo.Count; ++a)
+            List<PlayerGameData> players = NetworkHandler.PlayerData;
+            for (int a = 0; a < players.Count; ++a)
             {
-                if (foo[a].playerID != null)
+                if (players[a].playerID != null)
                 {
-                    if (foo[a].playerID.IsHost)
+                    if (players[a].playerID.IsHost)
                     {
                         // Each player takes a 70-unit row with the role 35 units above the
                         // gamertag, e.g. player 1 has its role at y=215 and its tag at y=250.
@@ -268,43 +268,43 @@ namespace Screens
                     {
                         Renderer.SceneRenderer.DrawStringCentered(Renderer.fonts.C64Regular, "Client", new Vector2(-250f, 180f + a * 70 - 35), Color.Black, 1000);
                     }
-                    Renderer.SceneRenderer.DrawStringCentered(Renderer.fonts.C64Regular, foo[a].playerID.Gamertag, new Vector2(-250f, 180f + a * 70), Color.Black, 1000);
+                    Renderer.SceneRenderer.DrawStringCentered(Renderer.fonts.C64Regular, players[a].playerID.Gamertag, new Vector2(-250f, 180f + a * 70), Color.Black, 1000);
                 }
             }
-            LocalNetworkHandler bar = NetworkHandler.LocalData;
-            if (bar.filesToTransfer != null && bar.filesToTransfer.Count > 0)
+            LocalNetworkHandler localData = NetworkHandler.LocalData;
+            if (localData.filesToTransfer != null && localData.filesToTransfer.Count > 0)
             {
-                if (bar.sendingData)
+                if (localData.sendingData)
                 {
-                    Renderer.SceneRenderer.DrawString(Renderer.fonts.C64Regular, "Sending " + bar.filesToTransfer.Count + " more files", new Vector2(-50f, -250f), Color.Black, 1000);
+                    Renderer.SceneRenderer.DrawString(Renderer.fonts.C64Regular, "Sending " + localData.filesToTransfer.Count + " more files", new Vector2(-50f, -250f), Color.Black, 1000);
                 }
                 else
                 {
-                    Renderer.SceneRenderer.DrawString(Renderer.fonts.C64Regular, "Receiving " + bar.filesToTransfer.Count + " more files", new Vector2(-50f, -250f), Color.Black, 1000);
+                    Renderer.SceneRenderer.DrawString(Renderer.fonts.C64Regular, "Receiving " + localData.filesToTransfer.Count + " more files", new Vector2(-50f, -250f), Color.Black, 1000);
                 }
             }
             else
             {
-                if (bar.otherUserFilename != null)
+                if (localData.otherUserFilename != null)
                 {
-                    Renderer.SceneRenderer.DrawString(Renderer.fonts.C64Small, "Other player wants to send\n" + bar.otherUserFilename, new Vector2(-50f, -270f), Color.Black, 1000);
+                    Renderer.SceneRenderer.DrawString(Renderer.fonts.C64Small, "Other player wants to send\n" + localData.otherUserFilename, new Vector2(-50f, -270f), Color.Black, 1000);
                 }
-                if (bar.SceneSending != null)
+                if (localData.SceneSending != null)
                 {
-                    Renderer.SceneRenderer.DrawString(Renderer.fonts.C64Small, "Asking to send\n" + bar.SceneSending, new Vector2(-50f, -200f), Color.Black, 1000);
+                    Renderer.SceneRenderer.DrawString(Renderer.fonts.C64Small, "Asking to send\n" + localData.SceneSending, new Vector2(-50f, -200f), Color.Black, 1000);
                 }
             }
-            Vector2 rarePos = Renderer.SceneRenderer.GetCameraPosition() + new Vector2(200f, -100f);
+            Vector2 itemPos = Renderer.SceneRenderer.GetCameraPosition() + new Vector2(200f, -100f);
             // Drawing starts up to six items above the selection, e.g. selection 9 starts at item
             // 3, so a long list scrolls; items above y=-100 still advance the position but are not
             // drawn.
             for (int a = Math.Max(m_iSelected, 6) - 6; a < m_menuItems.Count; ++a)
             {
-                if (rarePos.Y >= -100f)
+                if (itemPos.Y >= -100f)
                 {
-                    m_menuItems[a].Draw(gameTime, rarePos);
+                    m_menuItems[a].Draw(gameTime, itemPos);
                 }
-                rarePos += new Vector2(0f, m_menuItems[a].Size.Y);
+                itemPos += new Vector2(0f, m_menuItems[a].Size.Y);
             }
 
             for (int a = 0; a < m_ava.Count; a++)

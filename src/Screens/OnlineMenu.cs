@@ -62,7 +62,7 @@ namespace Screens
         }
         /// <summary>
         /// Lists downloaded scenes by their path with the "Downloaded Scenes/" prefix cut off, so
-        /// each entry reads "display/real". Menu index a matches m_videos[a], and "Back" is always
+        /// each entry reads "senderTag/sceneName". Menu index a matches m_videos[a], and "Back" is always
         /// last, so "Back" is the only item when nothing is downloaded.
         /// </summary>
         public void WatchVideos()
@@ -78,19 +78,19 @@ namespace Screens
             m_activeMenu[0].IsActivated = true;
         }
         /// <summary>
-        /// Splits the selected text at its first "/"; e.g. "Bob/Beach" gives displayName "Bob" and
-        /// real "Beach". A name with no "/" makes IndexOf return -1 and Substring throw.
+        /// Splits the selected text at its first "/"; e.g. "Bob/Beach" gives senderTag "Bob" and
+        /// sceneName "Beach". A name with no "/" makes IndexOf return -1 and Substring throw.
         /// </summary>
         public void WatchScene()
         { 
-            string displayName = m_activeMenu[m_iSelectIndex].Text.Substring(0, 
+            string senderTag = m_activeMenu[m_iSelectIndex].Text.Substring(0, 
                         m_activeMenu[m_iSelectIndex].Text.IndexOf("/"));                   
-            string real = m_activeMenu[m_iSelectIndex].Text.Substring(displayName.Length + 1);
+            string sceneName = m_activeMenu[m_iSelectIndex].Text.Substring(senderTag.Length + 1);
             // m_iSelectIndex picks both the menu text and the file path, which only works because
             // WatchVideos built the two lists in the same order.
             SceneEditor viddy = new SceneEditor(SaveManager.GetBinaryReader(m_videos[m_iSelectIndex]),
-                                null, Renderer.SceneRenderer.GetGraphicsDevice(), displayName, real, null);
-            viddy.DisplayName = real;
+                                null, Renderer.SceneRenderer.GetGraphicsDevice(), senderTag, sceneName, null);
+            viddy.DisplayName = sceneName;
             viddy.PlayScene();
             viddy.IsAutoPlayed = true;
             viddy.IsDownloaded = true;
@@ -262,10 +262,10 @@ namespace Screens
             m_back.SetState();
             if (applicatorInfo.Equals("ConfirmDelete"))
             {
-                string displayName = m_activeMenu[m_iSelectIndex].Text.Substring(0,
+                string senderTag = m_activeMenu[m_iSelectIndex].Text.Substring(0,
                                         m_activeMenu[m_iSelectIndex].Text.IndexOf("/"));
-                string real = m_activeMenu[m_iSelectIndex].Text.Substring(displayName.Length + 1);
-                SaveManager.RemoveDownloadedScene(displayName, real);
+                string sceneName = m_activeMenu[m_iSelectIndex].Text.Substring(senderTag.Length + 1);
+                SaveManager.RemoveDownloadedScene(senderTag, sceneName);
                 WatchVideos();
             }
             else

@@ -154,9 +154,8 @@ namespace Screens
                 new SaveErrorScreen("Could not save. File name\nwas either empty or too\nlong\n\nPress A to Return", m_cubes);
                 return false;
             }
-            // Despite its name, this flag turns true once a non-space character is seen, so a name
-            // of only spaces fails below.
-            bool empty = false;
+            // Turns true once a non-space character is seen, so a name of only spaces fails below.
+            bool hasNonSpace = false;
             for (int i = 0; i < s.Length; i++)
             {
                 // Only ASCII letters, digits and spaces pass; any other character rejects the
@@ -165,7 +164,7 @@ namespace Screens
                 {
                     if (s[i] != ' ')
                     {
-                        empty = true;
+                        hasNonSpace = true;
                     }
                 }
                 else
@@ -177,10 +176,10 @@ namespace Screens
 
             string error = "Could not save. The file\nname you specified already exists\n\nPress A to Return";
 
-            if (!empty)
+            if (!hasNonSpace)
             {
                 new SaveErrorScreen("Could not save. The file\nname you specified only has spaces\n\nPress A to Return", m_cubes);
-                return empty;
+                return false;
             }
 
             if (m_bSelectingFolder)

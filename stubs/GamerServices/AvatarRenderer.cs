@@ -39,14 +39,14 @@ namespace Microsoft.Xna.Framework.GamerServices
         public AvatarRenderer(AvatarDescription description, GraphicsDevice device)
         {
             m_device = device;
-            byte[] d = description.Description;
-            Func<int, float> b = i => i < d.Length ? d[i] / 255f : 0.5f;
+            byte[] bytes = description.Description;
+            Func<int, float> byteFraction = i => i < bytes.Length ? bytes[i] / 255f : 0.5f;
             m_colors = new Vector3[]
             {
-                Vector3.Lerp(new Vector3(1f, 0.84f, 0.7f), new Vector3(0.4f, 0.26f, 0.16f), b(0)),
-                new Vector3(b(1), b(2), b(3)) * 0.6f,
-                new Vector3(b(4), b(5), b(6)),
-                new Vector3(b(7), b(8), b(9)) * 0.7f,
+                Vector3.Lerp(new Vector3(1f, 0.84f, 0.7f), new Vector3(0.4f, 0.26f, 0.16f), byteFraction(0)),
+                new Vector3(byteFraction(1), byteFraction(2), byteFraction(3)) * 0.6f,
+                new Vector3(byteFraction(4), byteFraction(5), byteFraction(6)),
+                new Vector3(byteFraction(7), byteFraction(8), byteFraction(9)) * 0.7f,
                 new Vector3(0.05f),
             };
             m_effect = new BasicEffect(device);
