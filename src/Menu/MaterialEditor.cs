@@ -44,16 +44,15 @@ namespace Menu
 
             m_selectionTypes = new List<List<SpriteInstance>>();
             Vector2 topLeft = new Vector2(-100, -100);
-            for (int y = 0; y < 4; y++)
+            for (int x = 0; x < 4; x++)
             {
                 m_selectionTypes.Add(new List<SpriteInstance>());
-                for (int x=0;x <4; x++)
+                for (int y=0;y <4; y++)
                 {
-                    m_selectionTypes[y].Add(TextureContainer.GetSprite("images/whitesquare", new Vector2(), 20000));
-                    m_selectionTypes[y][x].SurfaceScale = new Vector2(60, 60);
-                    // The outer index y moves the sprite across and x moves it down, so
+                    m_selectionTypes[x].Add(TextureContainer.GetSprite("images/whitesquare", new Vector2(), 20000));
+                    m_selectionTypes[x][y].SurfaceScale = new Vector2(60, 60);
                     // m_selectionTypes[a][b] sits at column a, row b.
-                    m_selectionTypes[y][x].Position = topLeft + new Vector2(y*80, x*80);
+                    m_selectionTypes[x][y].Position = topLeft + new Vector2(x*80, y*80);
                 }
             }
             // Starts at 1 even though the highlight begins on the sliders, so Surface is 1 until
@@ -105,11 +104,11 @@ namespace Menu
             m_selector.Draw(gameTime);
             m_activeColor.Draw(gameTime);
             m_selectedMaterial.Draw(gameTime);
-            for (int y = 0; y < m_selectionTypes.Count; y++)
+            for (int x = 0; x < m_selectionTypes.Count; x++)
             {
-                for (int x = 0; x < m_selectionTypes[y].Count; x++)
+                for (int y = 0; y < m_selectionTypes[x].Count; y++)
                 {
-                    m_selectionTypes[y][x].Draw(gameTime);
+                    m_selectionTypes[x][y].Draw(gameTime);
                 }
             }
         }

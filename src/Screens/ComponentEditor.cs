@@ -56,25 +56,25 @@ namespace Screens
 
             if (filename.Length > 0)
             {
-                BinaryReader str;
+                BinaryReader reader;
                 // A folder index past the saved folders means a sample prop, which is opened from
                 // the sample folder by file name.
                 if (SaveManager.Folders.Count > folder)
                 {
-                    str = SaveManager.GetPropReader(filename, folder);
+                    reader = SaveManager.GetPropReader(filename, folder);
                     m_folderName = SaveManager.Folders[folder];
                 }
                 else
                 {
-                    var fileStream = new StreamReader("Sample Props/"+ filename);
-                    str = new BinaryReader(fileStream.BaseStream);
+                    var streamReader = new StreamReader("Sample Props/"+ filename);
+                    reader = new BinaryReader(streamReader.BaseStream);
                     // The prop name is cleared for sample props so that saving cannot write back
                     // under the sample name.
                     m_propName = "";
                 }
                 
-                AnimComponent comp = new AnimComponent(str, false, false);
-                str.Close();
+                AnimComponent comp = new AnimComponent(reader, false, false);
+                reader.Close();
 
                 for (int i = 0; i < comp.Frames.Count; i++)
                 {
@@ -287,23 +287,23 @@ namespace Screens
         /// </summary>
         public void UpdateShape(ShapeHoldingBigBox s, bool selectedShape)
         {
-            ProcessedCubeShape temp;
+            ProcessedCubeShape mesh;
             if (s != null && !s.Empty)
             {
-                temp = new ProcessedCubeShape(device, s);
+                mesh = new ProcessedCubeShape(device, s);
             }
             else
             {
-                temp = null;
+                mesh = null;
             }
 
             if (selectedShape)
             {
-                m_selectedDrawShape = temp;
+                m_selectedDrawShape = mesh;
             }
             else
             {
-                m_drawShape = temp;
+                m_drawShape = mesh;
             }
         }
 

@@ -206,11 +206,11 @@ namespace Screens
                 m_bg.Draw(gameTime);
                 // Items stack downward from 200 units above the camera, each one offset by the
                 // height of the one before it.
-                Microsoft.Xna.Framework.Vector2 diff = SceneRenderer.GetCameraPosition() - new Microsoft.Xna.Framework.Vector2(0f, 200);
+                Microsoft.Xna.Framework.Vector2 itemPos = SceneRenderer.GetCameraPosition() - new Microsoft.Xna.Framework.Vector2(0f, 200);
                 for (int i = 0; i < m_menuItems.Count; i++)
                 {
-                    m_menuItems[i].Draw(gameTime, diff);
-                    diff += new Microsoft.Xna.Framework.Vector2(0f, m_menuItems[i].Size.Y);
+                    m_menuItems[i].Draw(gameTime, itemPos);
+                    itemPos += new Microsoft.Xna.Framework.Vector2(0f, m_menuItems[i].Size.Y);
                 }
 
                 m_bg2.Draw(gameTime);

@@ -30,10 +30,10 @@ namespace WorldBuilder
             m_menuItems.Add(new BasicTextMenuItem("Replace This Frame", new MenuAction(ReplaceFrame)));
             m_menuItems.Add(new BasicTextMenuItem("Replace All Frames", new MenuAction(ReplaceAll)));
 
-            m_bg = TextureContainer.GetSprite("images/menuBg", default(Vector2), 1000f);
+            m_bg = TextureContainer.GetSprite("images/menuBg", Vector2.Zero, 1000f);
             m_bg.SurfaceScale = new Vector2(450,200);
             m_bg.FlatColor = true;
-            m_bg.Position = new Vector2(0, 0);
+            m_bg.Position = Vector2.Zero;
 
             m_menuItems[0].IsActivated = true;
 	    }
@@ -49,7 +49,7 @@ namespace WorldBuilder
         {
             m_bg.Draw(gameTime);
 
-            Vector2 itemPos = SceneRenderer.GetCameraPosition()-new Vector2(0,00);
+            Vector2 itemPos = SceneRenderer.GetCameraPosition();
             //draw items
             for (int i = 0; i < m_menuItems.Count;i++ )
             {

@@ -114,12 +114,12 @@ namespace WorldBuilder {
         public void HandleInput(TimeTracker gameTime) {
             // A stick tilt of 0.3 or less is ignored as dead zone.
             if (ControlManager.LeftStick(ControlManager.ActiveMenuIndex).Length() > 0.3f) {
-                var pos = ControlManager.LeftStick(ControlManager.ActiveMenuIndex);
+                var velocity = ControlManager.LeftStick(ControlManager.ActiveMenuIndex);
                 // XNA reports stick-up as positive Y, so it is flipped to move the cursor toward
                 // negative Y. At full tilt the cursor moves 100 units per second.
-                pos.Y = -pos.Y;
-                pos *= 100;
-                m_colorCursor.Position += pos * gameTime.FractionOfSecond;
+                velocity.Y = -velocity.Y;
+                velocity *= 100;
+                m_colorCursor.Position += velocity * gameTime.FractionOfSecond;
                 // The cursor is held 1 unit inside each edge, so the fraction stays below 1 and
                 // the texel column and row stay in range.
                 if (m_colorCursor.Position.X >= m_colorPicker.Position.X + m_colorPicker.SurfaceScale.X / 2 - 1) {

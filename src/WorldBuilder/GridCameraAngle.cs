@@ -19,8 +19,8 @@ namespace WorldBuilder {
         public override void HandleInput(TimeTracker gameTime) {
             // X passes through unchanged. Y is negated unless the invert setting is on. Scaling by
             // frame time makes the tilt rate per second.
-            var yAxis = new Vector2(1, SaveManager.InvertYAxis ? 1 : -1);
-            m_controller.TiltCamera(yAxis * ControlManager.RightStick(ControlManager.ActiveMenuIndex) * gameTime.FractionOfSecond);
+            var axisSigns = new Vector2(1, SaveManager.InvertYAxis ? 1 : -1);
+            m_controller.TiltCamera(axisSigns * ControlManager.RightStick(ControlManager.ActiveMenuIndex) * gameTime.FractionOfSecond);
         }
     }
 }

@@ -38,7 +38,7 @@ namespace WorldBuilder
         /// </summary>
         int CAM_DIST = 30;
         /// <summary>
-        /// Edge length of every frame grid. MoveGridTarget hard-codes the same 64 bound.
+        /// Edge length of every frame grid.
         /// </summary>
         int PROP_DIM = 64;
 
@@ -144,7 +144,7 @@ namespace WorldBuilder
             FillCommonRemainder(m_selectMenu4, false, false);
 
             m_cubeSel = new CubePrimitive(m_scene.GraphicsDevice, 1);
-            m_vScale = new Vector3(1, 1, 1);
+            m_vScale = Vector3.One;
             m_bIsGridMode = false;
             // m_bIsGridMode was just set to false, and SwitchLookMode flips it, so the editor
             // always starts in grid mode.
@@ -417,9 +417,9 @@ namespace WorldBuilder
             {
                 m_vScale = (target - m_vStartSelPoint);
 
-                m_vScale.X = (float)Math.Abs(m_vScale.X);
-                m_vScale.Y = (float)Math.Abs(m_vScale.Y);
-                m_vScale.Z = (float)Math.Abs(m_vScale.Z);
+                m_vScale.X = Math.Abs(m_vScale.X);
+                m_vScale.Y = Math.Abs(m_vScale.Y);
+                m_vScale.Z = Math.Abs(m_vScale.Z);
 
                 m_vScale += (new Vector3(1.1f, 1.1f, 1.1f));
 
@@ -444,34 +444,34 @@ namespace WorldBuilder
             // Three long, thin boxes through the cursor, one per axis. A length of 128 covers the
             // whole 64 grid from any cell in it. The small, slightly different shrink per axis
             // keeps the overlapping lines from coinciding exactly.
-            Vector3 v1 = m_vScale;
-            v1.X = 128;
-            v1 -= (new Vector3(0.11f, 0.11f, 0.11f));
+            Vector3 xLineScale = m_vScale;
+            xLineScale.X = 128;
+            xLineScale -= (new Vector3(0.11f, 0.11f, 0.11f));
 
-            Vector3 v2 = m_vScale;
-            v2.Y = 128;
-            v2 -= (new Vector3(0.111f, 0.111f, 0.111f));
+            Vector3 yLineScale = m_vScale;
+            yLineScale.Y = 128;
+            yLineScale -= (new Vector3(0.111f, 0.111f, 0.111f));
 
-            Vector3 v3 = m_vScale;
-            v3.Z = 128;
-            v3 -= (new Vector3(0.12f, 0.12f, 0.12f));
+            Vector3 zLineScale = m_vScale;
+            zLineScale.Z = 128;
+            zLineScale -= (new Vector3(0.12f, 0.12f, 0.12f));
 
 
-            Matrix.CreateScale(ref v1, out world[1]);
+            Matrix.CreateScale(ref xLineScale, out world[1]);
             world[1] *= Matrix.CreateTranslation(target);
             world[1].M14 = 0.2f;
             world[1].M24 = 0.0f;
             world[1].M34 = 0.0f;
             world[1].M44 = 50.99f;
 
-            Matrix.CreateScale(ref v2, out world[2]);
+            Matrix.CreateScale(ref yLineScale, out world[2]);
             world[2] *= Matrix.CreateTranslation(target);
             world[2].M14 = 0.0f;
             world[2].M24 = 0.2f;
             world[2].M34 = 0.0f;
             world[2].M44 = 50.99f;
 
-            Matrix.CreateScale(ref v3, out world[3]);
+            Matrix.CreateScale(ref zLineScale, out world[3]);
             world[3] *= Matrix.CreateTranslation(target);
             world[3].M14 = 0.0f;
             world[3].M24 = 0.0f;
@@ -502,7 +502,7 @@ namespace WorldBuilder
             
 
             // While a clipboard shape is held, it follows the cursor in place of the box outline.
-            if (!(m_selected == null))
+            if (m_selected != null)
             {
                 m_selected.SetWorldPosition(ref target);
             }
@@ -511,47 +511,47 @@ namespace WorldBuilder
                 // The twelve edges of the selection box, four per axis. Angles pi/4 + k*pi/2 reach
                 // the corners, and sqrt(2)/2 times (cos, sin) is plus or minus 1/2 on each axis.
                 // Example: a scale of 4.1 puts the edges at centre plus or minus 2.05.
-                Matrix[] duoWorld = new Matrix[12];
-                Vector3 v4 = m_vScale;
-                v4.X = 0.11f;
-                v4.Y = 0.11f;
+                Matrix[] edgeWorld = new Matrix[12];
+                Vector3 edgeScale = m_vScale;
+                edgeScale.X = 0.11f;
+                edgeScale.Y = 0.11f;
                 for (int i = 0; i < 4; i++)
                 {
-                    Matrix.CreateScale(ref v4, out duoWorld[i]);
-                    float rAng = (float)Math.PI / 4 + 2 * (float)Math.PI * ((float)(i % 4) / 4);
-                    duoWorld[i] *= Matrix.CreateTranslation((target) + m_vScale * (float)Math.Sqrt(2) / 2.0f * new Vector3((float)Math.Cos(rAng), (float)Math.Sin(rAng), 0.0f));
-                    duoWorld[i].M14 = 0.0f;
-                    duoWorld[i].M24 = 0.0f;
-                    duoWorld[i].M34 = 0.0f;
-                    duoWorld[i].M44 = 0.0f;
+                    Matrix.CreateScale(ref edgeScale, out edgeWorld[i]);
+                    float rAng = MathHelper.Pi / 4 + 2 * MathHelper.Pi * ((float)(i % 4) / 4);
+                    edgeWorld[i] *= Matrix.CreateTranslation((target) + m_vScale * (float)Math.Sqrt(2) / 2.0f * new Vector3((float)Math.Cos(rAng), (float)Math.Sin(rAng), 0.0f));
+                    edgeWorld[i].M14 = 0.0f;
+                    edgeWorld[i].M24 = 0.0f;
+                    edgeWorld[i].M34 = 0.0f;
+                    edgeWorld[i].M44 = 0.0f;
                 }
-                v4 = m_vScale;
-                v4.X = 0.11f;
-                v4.Z = 0.11f;
+                edgeScale = m_vScale;
+                edgeScale.X = 0.11f;
+                edgeScale.Z = 0.11f;
                 for (int i = 4; i < 8; i++)
                 {
-                    Matrix.CreateScale(ref v4, out duoWorld[i]);
-                    float rAng = (float)Math.PI / 4 + 2 * (float)Math.PI * ((float)(i % 4) / 4);
-                    duoWorld[i] *= Matrix.CreateTranslation((target) + m_vScale * (float)Math.Sqrt(2) / 2.0f * new Vector3((float)Math.Cos(rAng), 0.0f, (float)Math.Sin(rAng)));
-                    duoWorld[i].M14 = 0.0f;
-                    duoWorld[i].M24 = 0.0f;
-                    duoWorld[i].M34 = 0.0f;
-                    duoWorld[i].M44 = 0.0f;
+                    Matrix.CreateScale(ref edgeScale, out edgeWorld[i]);
+                    float rAng = MathHelper.Pi / 4 + 2 * MathHelper.Pi * ((float)(i % 4) / 4);
+                    edgeWorld[i] *= Matrix.CreateTranslation((target) + m_vScale * (float)Math.Sqrt(2) / 2.0f * new Vector3((float)Math.Cos(rAng), 0.0f, (float)Math.Sin(rAng)));
+                    edgeWorld[i].M14 = 0.0f;
+                    edgeWorld[i].M24 = 0.0f;
+                    edgeWorld[i].M34 = 0.0f;
+                    edgeWorld[i].M44 = 0.0f;
                 }
-                v4 = m_vScale;
-                v4.Z = 0.11f;
-                v4.Y = 0.11f;
+                edgeScale = m_vScale;
+                edgeScale.Z = 0.11f;
+                edgeScale.Y = 0.11f;
                 for (int i = 8; i < 12; i++)
                 {
-                    Matrix.CreateScale(ref v4, out duoWorld[i]);
-                    float rAng = (float)Math.PI / 4 + 2 * (float)Math.PI * ((float)(i % 4) / 4);
-                    duoWorld[i] *= Matrix.CreateTranslation(target + m_vScale * (float)Math.Sqrt(2) / 2.0f * new Vector3(0.0f, (float)Math.Cos(rAng), (float)Math.Sin(rAng)));
-                    duoWorld[i].M14 = 0.0f;
-                    duoWorld[i].M24 = 0.0f;
-                    duoWorld[i].M34 = 0.0f;
-                    duoWorld[i].M44 = 0.0f;
+                    Matrix.CreateScale(ref edgeScale, out edgeWorld[i]);
+                    float rAng = MathHelper.Pi / 4 + 2 * MathHelper.Pi * ((float)(i % 4) / 4);
+                    edgeWorld[i] *= Matrix.CreateTranslation(target + m_vScale * (float)Math.Sqrt(2) / 2.0f * new Vector3(0.0f, (float)Math.Cos(rAng), (float)Math.Sin(rAng)));
+                    edgeWorld[i].M14 = 0.0f;
+                    edgeWorld[i].M24 = 0.0f;
+                    edgeWorld[i].M34 = 0.0f;
+                    edgeWorld[i].M44 = 0.0f;
                 }
-                m_cubeSel.Draw(duoWorld, view, projection, m_cam.CamPos);
+                m_cubeSel.Draw(edgeWorld, view, projection, m_cam.CamPos);
                 // The edges are drawn opaque first. The fill and axis lines are then blended
                 // additively over them, and opaque blending is restored for the rest of the scene.
                 m_scene.GraphicsDevice.BlendState = BlendState.Additive;
@@ -611,8 +611,7 @@ namespace WorldBuilder
         {
             m_bIsGridMode = !m_bIsGridMode;
 
-            Vector3 target = GetAimGridCenter();
-            m_cam.CamPos = target - m_cam.LookVec;
+            m_cam.CamPos = GetAimGridCenter() - m_cam.LookVec;
         }
 
         /// <summary>
@@ -637,7 +636,7 @@ namespace WorldBuilder
             {
                 MoveGridTarget(-x, -y, -z);
             }
-            else if (target.X >= 64)
+            else if (target.X >= PROP_DIM)
             {
                 MoveGridTarget(-x, -y, -z);
             }
@@ -645,7 +644,7 @@ namespace WorldBuilder
             {
                 MoveGridTarget(-x, -y, -z);
             }
-            else if (target.Y >= 64)
+            else if (target.Y >= PROP_DIM)
             {
                 MoveGridTarget(-x, -y, -z);
             }
@@ -653,7 +652,7 @@ namespace WorldBuilder
             {
                 MoveGridTarget(-x, -y, -z);
             }
-            else if (target.Z >= 64)
+            else if (target.Z >= PROP_DIM)
             {
                 MoveGridTarget(-x, -y, -z);
             }
@@ -674,16 +673,16 @@ namespace WorldBuilder
             rot *= CAM_DIST;
             Vector3 target = pos + rot;
 
-            Matrix posturning = Matrix.CreateRotationY(-v.X);
+            Matrix yawRotation = Matrix.CreateRotationY(-v.X);
 
             Vector3 perp = new Vector3(rot.Z, 0, -rot.X);
             perp.Normalize();
-            Matrix tiltturning = Matrix.CreateFromAxisAngle(perp, v.Y);
+            Matrix pitchRotation = Matrix.CreateFromAxisAngle(perp, v.Y);
 
-            Vector3.Transform(ref rot, ref posturning, out rot);
+            Vector3.Transform(ref rot, ref yawRotation, out rot);
             if (Math.Abs(rot.Y) < CAM_DIST * .9f || Math.Sign(v.Y) == Math.Sign(rot.Y))
             {
-                Vector3.Transform(ref rot, ref tiltturning, out rot);
+                Vector3.Transform(ref rot, ref pitchRotation, out rot);
             }
 
             // In grid mode the camera orbits the current cursor point. In free mode it only turns
@@ -725,19 +724,19 @@ namespace WorldBuilder
         {
             if (m_bCanCreate)
             {
-                bool save = false;
+                bool changed = false;
                 if (m_selected == null)
                 {
                     Vector3 target = GetAimGridCenter();
-                    save = m_frameBoxes[m_iFrame].SetBlock((int)target.X, (int)target.Y, (int)target.Z, m_activeType, m_activeColor);
+                    changed = m_frameBoxes[m_iFrame].SetBlock((int)target.X, (int)target.Y, (int)target.Z, m_activeType, m_activeColor);
                 }
                 else
                 {
-                    save = true;
+                    changed = true;
                     PasteSelected();
                 }
 
-                if (save)
+                if (changed)
                 {
                     m_scene.UpdateShape(m_frameBoxes[m_iFrame], false);
                 }
@@ -901,9 +900,9 @@ namespace WorldBuilder
 
             m_vScale = (target - m_vStartSelPoint);
 
-            m_vScale.X = (float)Math.Abs(m_vScale.X);
-            m_vScale.Y = (float)Math.Abs(m_vScale.Y);
-            m_vScale.Z = (float)Math.Abs(m_vScale.Z);
+            m_vScale.X = Math.Abs(m_vScale.X);
+            m_vScale.Y = Math.Abs(m_vScale.Y);
+            m_vScale.Z = Math.Abs(m_vScale.Z);
 
             m_vScale += (new Vector3(1.1f, 1.1f, 1.1f));
 
@@ -1120,7 +1119,7 @@ namespace WorldBuilder
                 m_iToolType = TOOL_CREATE;
             }
 
-            if (m_iToolType < 0)
+            if (m_iToolType < TOOL_CREATE)
             {
                 m_iToolType = TOOL_SELECT;
             }
