@@ -49,7 +49,7 @@ namespace Screens
         {
             this.m_inst = inst;
             this.m_curFrame = frame;
-            this.m_bg = TextureContainer.GetSprite("images/menuBg", default(Vector2), 1000f);
+            this.m_bg = TextureContainer.GetSprite("images/menuBg", Vector2.Zero, 1000f);
             this.m_bg.FlatColor = true;
             this.m_bg.SurfaceScale = new Vector2(460.0f, 280.0f);
             // The sprite position is its centre, so adding half its size puts its top-left corner
@@ -231,7 +231,7 @@ namespace Screens
 
         public void DoNone() { }
 
-        public void HelpMe1()
+        public void HelpMe()
         {
             InstructionPanel panel = m_screen.CreatePanel();
             panel.Title = "Model Adjustments";
@@ -264,7 +264,7 @@ namespace Screens
             this.m_activeMenu.AddItem(new GenericAcivator(Buttons.X, new GenericAcivator.PressActivator(RotateProp), "Rotate Model", BUTTON_TYPES.X));
             this.m_activeMenu.AddItem(new GenericAcivator(Buttons.Y, new GenericAcivator.PressActivator(ScaleProp), "Scale Model", BUTTON_TYPES.Y));
             this.m_activeMenu.AddItem(new GenericAcivator(Buttons.B, new GenericAcivator.PressActivator(BackAction), "Return", BUTTON_TYPES.B));
-            this.m_activeMenu.AddItem(new GenericAcivator(Buttons.Back, new GenericAcivator.PressActivator(HelpMe1), "Help", BUTTON_TYPES.BACK));
+            this.m_activeMenu.AddItem(new GenericAcivator(Buttons.Back, new GenericAcivator.PressActivator(HelpMe), "Help", BUTTON_TYPES.BACK));
             this.m_activeMenu.SetRenderScale();
         }
 
@@ -301,7 +301,7 @@ namespace Screens
             m_MoveMenu.AddItem(new GenericAcivator(Buttons.DPadUp, new GenericAcivator.PressActivator(MoveToNextKeyframe), "Prev/Next Keyframe", BUTTON_TYPES.DPAD_UD));
             m_MoveMenu.AddItem(new GenericAcivator(Buttons.DPadDown, new GenericAcivator.PressActivator(MoveToPrevKeyframe), "", BUTTON_TYPES.NIL));
             m_MoveMenu.AddItem(new GenericAcivator(Buttons.Start, new GenericAcivator.PressActivator(Unpause), "", BUTTON_TYPES.NIL));
-            m_MoveMenu.AddItem(new GenericAcivator(Buttons.Back, new GenericAcivator.PressActivator(HelpMe1), "Help", BUTTON_TYPES.BACK));
+            m_MoveMenu.AddItem(new GenericAcivator(Buttons.Back, new GenericAcivator.PressActivator(HelpMe), "Help", BUTTON_TYPES.BACK));
             m_MoveMenu.SetRenderScale();
             m_activeMenu = m_MoveMenu;
             
@@ -319,7 +319,7 @@ namespace Screens
             m_RotateMenu.AddItem(new GenericAcivator(Buttons.DPadUp, new GenericAcivator.PressActivator(MoveToNextKeyframe), "Prev/Next Keyframe", BUTTON_TYPES.DPAD_UD));
             m_RotateMenu.AddItem(new GenericAcivator(Buttons.DPadDown, new GenericAcivator.PressActivator(MoveToPrevKeyframe), "", BUTTON_TYPES.NIL));
             m_RotateMenu.AddItem(new GenericAcivator(Buttons.Start, new GenericAcivator.PressActivator(Unpause), "", BUTTON_TYPES.NIL));
-            m_RotateMenu.AddItem(new GenericAcivator(Buttons.Back, new GenericAcivator.PressActivator(HelpMe1), "Help", BUTTON_TYPES.BACK));
+            m_RotateMenu.AddItem(new GenericAcivator(Buttons.Back, new GenericAcivator.PressActivator(HelpMe), "Help", BUTTON_TYPES.BACK));
             m_RotateMenu.SetRenderScale();
             m_activeMenu = m_RotateMenu;
 
@@ -336,7 +336,7 @@ namespace Screens
             m_ScaleMenu.AddItem(new GenericAcivator(Buttons.DPadUp, new GenericAcivator.PressActivator(MoveToNextKeyframe), "Prev/Next Keyframe", BUTTON_TYPES.DPAD_UD));
             m_ScaleMenu.AddItem(new GenericAcivator(Buttons.DPadDown, new GenericAcivator.PressActivator(MoveToPrevKeyframe), "", BUTTON_TYPES.NIL));
             m_ScaleMenu.AddItem(new GenericAcivator(Buttons.Start, new GenericAcivator.PressActivator(Unpause), "", BUTTON_TYPES.NIL));
-            m_ScaleMenu.AddItem(new GenericAcivator(Buttons.Back, new GenericAcivator.PressActivator(HelpMe1), "Help", BUTTON_TYPES.BACK));
+            m_ScaleMenu.AddItem(new GenericAcivator(Buttons.Back, new GenericAcivator.PressActivator(HelpMe), "Help", BUTTON_TYPES.BACK));
             m_ScaleMenu.SetRenderScale();
             m_activeMenu = m_ScaleMenu;
         }
@@ -355,8 +355,7 @@ namespace Screens
             // The frame is written to the visualizer, the scene timeline and the scene in turn so
             // all three agree. The menu is rebuilt last so its keyframe entry reflects the new
             // frame.
-            int nextTime = m_inst.NearestKeyFrame(m_curFrame, m_screen.EndTime);
-            m_curFrame = nextTime;
+            m_curFrame = m_inst.NearestKeyFrame(m_curFrame, m_screen.EndTime);
             m_vis.CurTime = m_curFrame;
             this.m_screen.TimeLine.CurTime = m_curFrame;
             this.m_screen.ChangeFrame(m_curFrame);
@@ -365,8 +364,7 @@ namespace Screens
 
         public void MoveToNextKeyframe()
         {
-            int nextTime = m_inst.NextKeyFrame(m_curFrame, m_screen.EndTime);
-            m_curFrame = nextTime;
+            m_curFrame = m_inst.NextKeyFrame(m_curFrame, m_screen.EndTime);
             m_vis.CurTime = m_curFrame;
             this.m_screen.TimeLine.CurTime = m_curFrame;
             this.m_screen.ChangeFrame(m_curFrame);
@@ -380,8 +378,7 @@ namespace Screens
 
         public void MoveToPrevKeyframe()
         {
-            int nextTime = m_inst.PrevKeyFrame(m_curFrame);
-            m_curFrame = nextTime;
+            m_curFrame = m_inst.PrevKeyFrame(m_curFrame);
             m_vis.CurTime = m_curFrame;
             this.m_screen.TimeLine.CurTime = m_curFrame;
             this.m_screen.ChangeFrame(m_curFrame);
@@ -424,7 +421,6 @@ namespace Screens
         {
             m_screen.ChangeFrame(frame);
             m_curFrame = frame;
-            return;
         }
 
         public void ConfirmStartTime(int frame)
@@ -452,7 +448,7 @@ namespace Screens
             InstVis();
         }
 
-        #endregion;
+        #endregion
 
         public void Unpause()
         {
@@ -505,28 +501,28 @@ namespace Screens
 
         public void DrawInstOutline(Matrix view, Matrix projection, Vector3 camPos)
         {
-            Matrix[] experiment = new Matrix[1];
-            Vector3 dim = m_inst.GetPosition();
+            Matrix[] mats = new Matrix[1];
+            Vector3 pos = m_inst.GetPosition();
             float scale = m_inst.GetScale();
-            Vector3 dim2 = scale * m_inst.PropDim;
+            Vector3 dims = scale * m_inst.PropDim;
             // The outline box is the model's scaled size padded by 0.1 on each axis. It is shifted
             // by half the scale, rotated by yaw, pitch and roll from X, Y and Z, then moved to the
             // model position.
-            experiment[0] = Matrix.CreateScale(dim2 + new Vector3(.1f, .1f, .1f));
-            experiment[0] *= Matrix.CreateTranslation(-scale * .5f, -scale * .5f, -scale * .5f);
-            experiment[0] *= Matrix.CreateFromYawPitchRoll(
+            mats[0] = Matrix.CreateScale(dims + new Vector3(.1f, .1f, .1f));
+            mats[0] *= Matrix.CreateTranslation(-scale * .5f, -scale * .5f, -scale * .5f);
+            mats[0] *= Matrix.CreateFromYawPitchRoll(
                 m_inst.GetRotation().X, m_inst.GetRotation().Y, m_inst.GetRotation().Z);
-            experiment[0] *= Matrix.CreateTranslation(dim);
+            mats[0] *= Matrix.CreateTranslation(pos);
             // The fourth column is overwritten after the transform is composed, so these values do
             // not affect the translation built above.
-            experiment[0].M14 = .6f;
-            experiment[0].M24 = .6f;
-            experiment[0].M34 = .6f;
-            experiment[0].M44 = 50.99f;
+            mats[0].M14 = .6f;
+            mats[0].M24 = .6f;
+            mats[0].M34 = .6f;
+            mats[0].M44 = 50.99f;
             // The cube is drawn additively so the model shows through it. Opaque is set again
             // afterwards so later draws are not blended.
             this.m_screen.GraphicsDevice.BlendState = BlendState.Additive;
-            m_cubeSel.Draw(experiment, view, projection, camPos);
+            m_cubeSel.Draw(mats, view, projection, camPos);
             this.m_screen.GraphicsDevice.BlendState = BlendState.Opaque;
         }
 
@@ -680,11 +676,11 @@ namespace Screens
         {
             if (this.m_inst != null)
             {
-                bool check = m_inst.IsOnKeyframe(m_curFrame);
+                bool onKeyframe = m_inst.IsOnKeyframe(m_curFrame);
 
                 for (int x = 0; x < m_menuItems.Count; x++)
                 {
-                    if (check == false)
+                    if (!onKeyframe)
                     {
                         // The first letter tells the two labels apart, so the text is changed only
                         // when it no longer matches the keyframe state.
@@ -701,7 +697,7 @@ namespace Screens
                         }
                     }
 
-                    if (check == false)
+                    if (!onKeyframe)
                     {
                         if (m_menuItems[x].ActivationAction == new MenuAction(EraseKeyframe))
                         {

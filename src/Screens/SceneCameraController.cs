@@ -234,7 +234,7 @@ namespace Screens
             m_vis.Draw(gameTime);
             for (int i = 0; i < m_sprCam.Count; i++)
             {
-                ((DrawableComponent)m_sprCam[i]).Draw(gameTime);
+                m_sprCam[i].Draw(gameTime);
             }
         }
 
@@ -294,26 +294,26 @@ namespace Screens
 
         public void MoveNearestKeyframe()
         {
-            float range = m_vis.CurTime;
+            float time = m_vis.CurTime;
             // A count of two means only the sentinels are present, with no real keys, so there is
             // nothing to snap to and the time goes back to zero.
             if (m_keyFrames.Count == 2)
             {
-                range = 0;
+                time = 0;
             }
             else
             {
                 bool bDone = false;
                 for (int i = 0; i < m_keyFrames.Count; i++)
                 {
-                    if (range < m_keyFrames[i])
+                    if (time < m_keyFrames[i])
                     {
                         if (i > 0)
                         {
                             // This picks whichever neighbouring key is closer to the current time,
                             // never the sentinel at index 0. On an exact tie it takes the later key,
                             // because the comparison is strict.
-                            range = (i > 1 && System.Math.Abs(m_keyFrames[i - 1] - range) < System.Math.Abs(m_keyFrames[i] - range)) ? m_keyFrames[i - 1] : m_keyFrames[i];
+                            time = (i > 1 && System.Math.Abs(m_keyFrames[i - 1] - time) < System.Math.Abs(m_keyFrames[i] - time)) ? m_keyFrames[i - 1] : m_keyFrames[i];
                             bDone = true;
                             break;
                         }
@@ -323,46 +323,46 @@ namespace Screens
                 // time is past the upper sentinel.
                 if (!bDone)
                 {
-                    range = 0f;
+                    time = 0f;
                 }
             }
-            m_vis.CurTime = range;
+            m_vis.CurTime = time;
             UpdateCameraState();
         }
 
         public void MoveNextKeyframe()
         {
-            float range = m_vis.CurTime;
+            float time = m_vis.CurTime;
             for (int i = 0; i < m_keyFrames.Count; i++)
             {
-                if (range < m_keyFrames[i])
+                if (time < m_keyFrames[i])
                 {
                     // The next key is capped at EndTime, so the jump past the last real key lands
                     // on the timeline's end rather than on the sentinel at 1000000.
-                    range = System.Math.Min((float)EndTime, m_keyFrames[i]);
+                    time = System.Math.Min((float)EndTime, m_keyFrames[i]);
                     break;
                 }
             }
-            range = System.Math.Min((float)EndTime, range);
-            m_vis.CurTime = range;
+            time = System.Math.Min(EndTime, time);
+            m_vis.CurTime = time;
             UpdateCameraState();
         }
 
         public void MovePrevKeyframe()
         {
-            float range = m_vis.CurTime;
+            float time = m_vis.CurTime;
             for (int i = m_keyFrames.Count - 1; i >= 0; i--)
             {
-                if (range > m_keyFrames[i])
+                if (time > m_keyFrames[i])
                 {
                     // The previous key is floored at zero, so the jump before the first real key
                     // lands on zero rather than on the sentinel at -1000.
-                    range = (float)System.Math.Max(0, m_keyFrames[i]);
+                    time = (float)System.Math.Max(0, m_keyFrames[i]);
                     break;
                 }
             }
-            range = (float)System.Math.Max(0f, range);
-            m_vis.CurTime = range;
+            time = System.Math.Max(0f, time);
+            m_vis.CurTime = time;
             UpdateCameraState();
         }
 
@@ -547,10 +547,8 @@ namespace Screens
                     // i+1. Yaw, pitch and roll are blended as plain numbers, so the camera turns
                     // the long way when two keys differ by more than Pi.
                     float interpol = (float)(sceneTimer - m_keyFrames[i]) / (float)(m_keyFrames[i + 1] - m_keyFrames[i]);
-                    Vector3 movement = (m_camPositions[i]) * (1 - interpol) + (m_camPositions[i + 1]) * interpol;
-                    Vector3 rotation = (m_YawPitchRollVectors[i]) * (1 - interpol) + (m_YawPitchRollVectors[i + 1]) * interpol;
-                    m_curCamPos = movement;
-                    m_curCamYPR = rotation;
+                    m_curCamPos = m_camPositions[i] * (1 - interpol) + m_camPositions[i + 1] * interpol;
+                    m_curCamYPR = m_YawPitchRollVectors[i] * (1 - interpol) + m_YawPitchRollVectors[i + 1] * interpol;
                 }
             }
         }

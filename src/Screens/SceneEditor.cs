@@ -228,8 +228,7 @@ namespace Screens
                 if (NetworkHandler.IsNetworked)
                 {
                     TimeTracker time = new TimeTracker();
-                    GameTime gTime = new GameTime();  // Placeholder
-                    time.Update(gTime);
+                    time.Update(new GameTime());  // Placeholder
                     lobby.Update(time);
                 }
             }
@@ -241,15 +240,15 @@ namespace Screens
                 SkyColor = new Microsoft.Xna.Framework.Color((int)reader.ReadByte(), (int)reader.ReadByte(), (int)reader.ReadByte());
                 AmbientColor = new Microsoft.Xna.Framework.Color((int)reader.ReadByte(), (int)reader.ReadByte(), (int)reader.ReadByte());
                 LightColor = new Microsoft.Xna.Framework.Color((int)reader.ReadByte(), (int)reader.ReadByte(), (int)reader.ReadByte());
-                GeometricPrimitive.SpecularIntensity = (int)reader.ReadInt32();
-                GeometricPrimitive.SpecularPow = (int)reader.ReadInt32();
-                GeometricPrimitive.DiffusePower = (int)reader.ReadInt32();
-                GeometricPrimitive.RenderStyle = (int)reader.ReadInt32();
+                GeometricPrimitive.SpecularIntensity = reader.ReadInt32();
+                GeometricPrimitive.SpecularPow = reader.ReadInt32();
+                GeometricPrimitive.DiffusePower = reader.ReadInt32();
+                GeometricPrimitive.RenderStyle = reader.ReadInt32();
                 if (version > 1)
                 {
                     // Music index only exists from version 2 on; older files keep CurMusic at -1,
                     // which means no music at playback.
-                    CurMusic = (int)reader.ReadInt32();
+                    CurMusic = reader.ReadInt32();
                 }
             }
 
@@ -657,7 +656,7 @@ namespace Screens
             if (m_instances.Count > 0)
             {
                 float? dist = null;
-                int inst = 0;
+                int selIndex = 0;
                 Microsoft.Xna.Framework.Ray checkray = new Microsoft.Xna.Framework.Ray(m_cam.CamPos, m_cam.LookVec);
                 for (int i = 0; i < m_instances.Count; i++)
                 {
@@ -677,12 +676,12 @@ namespace Screens
                             // (scaled), so small parts inside a bigger model can still be picked.
                             if (!(dist > newdist))  // It isn't, so only take it if it's a smaller part of the selected one
                             {
-                                if (!(m_instances[inst].Volume() > m_instances[i].Volume()))
+                                if (!(m_instances[selIndex].Volume() > m_instances[i].Volume()))
                                 {
                                     continue;
                                 }
-                                Vector3 diff = m_instances[i].GetPosition() - m_instances[inst].GetPosition();
-                                if (!(diff.Length() < (m_instances[inst].PropDim.Length() / 2) * m_instances[inst].GetScale()))
+                                Vector3 diff = m_instances[i].GetPosition() - m_instances[selIndex].GetPosition();
+                                if (!(diff.Length() < (m_instances[selIndex].PropDim.Length() / 2) * m_instances[selIndex].GetScale()))
                                 {
                                     continue;
                                 }
@@ -693,9 +692,9 @@ namespace Screens
                             // The reverse case: a nearer hit that is bigger and holds the current
                             // smaller pick within half its own scaled diagonal does not take over,
                             // so the smaller part stays picked.
-                            if (m_instances[inst].Volume() < m_instances[i].Volume())  // The selected one is smaller, so it's probably part of this one
+                            if (m_instances[selIndex].Volume() < m_instances[i].Volume())  // The selected one is smaller, so it's probably part of this one
                             {
-                                Vector3 diff = m_instances[i].GetPosition() - m_instances[inst].GetPosition();
+                                Vector3 diff = m_instances[i].GetPosition() - m_instances[selIndex].GetPosition();
                                 if (diff.Length() < (m_instances[i].PropDim.Length() / 2) * m_instances[i].GetScale())
                                 {
                                     continue;
@@ -703,7 +702,7 @@ namespace Screens
                             }
                         }
                         dist = newdist;  // Otherwise the new thing is selected
-                        inst = i;
+                        selIndex = i;
                     }
                 }
                 if (dist.HasValue)  // If there's something selected, it's valid for editing
@@ -712,7 +711,7 @@ namespace Screens
                 }
                 if (somethingsel)
                 {
-                    DrawInstOutline(view, proj, camPos, m_instances[inst]);
+                    DrawInstOutline(view, proj, camPos, m_instances[selIndex]);
                 }
             }
             if (somethingsel)
@@ -819,9 +818,9 @@ namespace Screens
                         }
                     }
                     m_bPlayback = false;
-                    // The look vector is reset to a length of 30 so that move speed goes back to
+                    // The look vector is reset to a length of CAM_DIST so that move speed goes back to
                     // the editor default after the playback camera changed it.
-                    m_cam.LookVec = Vector3.Normalize(m_cam.LookVec) * 30;  // Reset the camera to look the right way
+                    m_cam.LookVec = Vector3.Normalize(m_cam.LookVec) * CAM_DIST;  // Reset the camera to look the right way
                     m_credScreen = null;  // Again, just in case
                     Game1.PlayAmbientTrack();
                 }
@@ -868,7 +867,7 @@ namespace Screens
                     // This is the same pick as in UpdateControls and must stay in step with it, so
                     // that the model shown outlined is the one that gets opened.
                     float? dist = null;
-                    int inst = 0;
+                    int selIndex = 0;
                     Microsoft.Xna.Framework.Ray checkray = new Microsoft.Xna.Framework.Ray(m_cam.CamPos, m_cam.LookVec);
                     for (int i = 0; i < m_instances.Count; i++)
                     {
@@ -883,12 +882,12 @@ namespace Screens
                             {
                                 if (!(dist > newdist))  // It isn't in front, so only take it if it's a smaller part of the selected one
                                 {
-                                    if (!(m_instances[inst].Volume() > m_instances[i].Volume()))
+                                    if (!(m_instances[selIndex].Volume() > m_instances[i].Volume()))
                                     {
                                         continue;
                                     }
-                                    Vector3 diff = m_instances[i].GetPosition() - m_instances[inst].GetPosition();
-                                    if (!(diff.Length() < (m_instances[inst].PropDim.Length() / 2) * m_instances[inst].GetScale()))
+                                    Vector3 diff = m_instances[i].GetPosition() - m_instances[selIndex].GetPosition();
+                                    if (!(diff.Length() < (m_instances[selIndex].PropDim.Length() / 2) * m_instances[selIndex].GetScale()))
                                     {
                                         continue;
                                     }
@@ -896,9 +895,9 @@ namespace Screens
                             }
                             if (dist.HasValue)
                             {
-                                if (m_instances[inst].Volume() < m_instances[i].Volume())  // The selected one is smaller, so it's probably part of this one
+                                if (m_instances[selIndex].Volume() < m_instances[i].Volume())  // The selected one is smaller, so it's probably part of this one
                                 {
-                                    Vector3 diff = m_instances[i].GetPosition() - m_instances[inst].GetPosition();
+                                    Vector3 diff = m_instances[i].GetPosition() - m_instances[selIndex].GetPosition();
                                     if (diff.Length() < (m_instances[i].PropDim.Length() / 2) * m_instances[i].GetScale())
                                     {
                                         continue;
@@ -906,14 +905,14 @@ namespace Screens
                                 }
                             }
                             dist = newdist;
-                            inst = i;
+                            selIndex = i;
                         }
                     }
                     if (dist.HasValue)
                     {
                         // A is the press that opens the controller in move mode; Y opens it and
                         // goes straight to delete.
-                        m_controller = new SceneBuildController(this, m_instances[inst], m_iSceneTimer, ControlManager.PressedActivate(ControlManager.ActiveMenuIndex), false);
+                        m_controller = new SceneBuildController(this, m_instances[selIndex], m_iSceneTimer, ControlManager.PressedActivate(ControlManager.ActiveMenuIndex), false);
                         if (ControlManager.PressedButton(ControlManager.ActiveMenuIndex, Buttons.Y))
                         {
                             m_controller.OpenDelete();
@@ -1106,7 +1105,7 @@ namespace Screens
                         }
                     }
                     m_bPlayback = false;
-                    m_cam.LookVec = Vector3.Normalize(m_cam.LookVec) * 30;
+                    m_cam.LookVec = Vector3.Normalize(m_cam.LookVec) * CAM_DIST;
                     Game1.PlayAmbientTrack();
                 }
                 m_cameraController.SetCamTime();
@@ -1180,30 +1179,28 @@ namespace Screens
                     // Descriptions are compared byte by byte, so equal avatars stored in different
                     // arrays only appear once; the first array found is the one kept.
                     byte[] arr = m_instances[i].Avatar.Description.Description;
-                    bool sim = false;
+                    bool found = false;
                     for (int j = 0; j < avats.Count; j++)
                     {
                         if (avats[j].Length == arr.Length)
                         {
-                            // Here diff stays true while all bytes match, so a true value means
-                            // the two descriptions are the same.
-                            bool diff = true;
+                            bool same = true;
                             for (int k = 0; k < arr.Length; k++)
                             {
                                 if (arr[k] != avats[j][k])
                                 {
-                                    diff = false;
+                                    same = false;
                                     break;
                                 }
                             }
-                            if (diff)
+                            if (same)
                             {
-                                sim = true;
+                                found = true;
                                 break;
                             }
                         }
                     }
-                    if (!sim)
+                    if (!found)
                     {
                         avats.Add(arr);
                     }

@@ -307,7 +307,7 @@ namespace Screens
                     // deflection: at full tilt the length changes by 20 seconds per second.
                     if (ControlManager.HoldingLeft(ControlManager.ActiveMenuIndex)>.3f)
                     {
-                        m_screen.EndTime -= (int)((float)20000 * gameTime.FractionOfSecond * ControlManager.HoldingLeft(ControlManager.ActiveMenuIndex));
+                        m_screen.EndTime -= (int)(20000f * gameTime.FractionOfSecond * ControlManager.HoldingLeft(ControlManager.ActiveMenuIndex));
                         // The scene length is clamped to 20 to 600 seconds, and the timeline
                         // cursor is pulled back if it now lies past the end.
                         if (m_screen.EndTime <20000)
@@ -324,7 +324,7 @@ namespace Screens
                     }
                     if (ControlManager.HoldingRight(ControlManager.ActiveMenuIndex)>.3f)
                     {
-                        m_screen.EndTime += (int)((float)20000 * gameTime.FractionOfSecond * ControlManager.HoldingRight(ControlManager.ActiveMenuIndex));
+                        m_screen.EndTime += (int)(20000f * gameTime.FractionOfSecond * ControlManager.HoldingRight(ControlManager.ActiveMenuIndex));
                         if (m_screen.EndTime > 600000)
                         {
                             m_screen.EndTime = 600000;
@@ -361,8 +361,7 @@ namespace Screens
 
         public void SelectMusic()
         {
-            BackdropCubes backdrop = new BackdropCubes(SceneRenderer.GetGraphicsDevice());
-            MusicSelector select = new MusicSelector(backdrop, this);
+            new MusicSelector(new BackdropCubes(SceneRenderer.GetGraphicsDevice()), this);
         }
 
         /// <summary>

@@ -28,7 +28,7 @@ namespace Screens
         SpriteInstance m_cue2;
         List<SpriteInstance> m_keyCues2;
 
-        string m_Position;
+        string m_timeLabel;
         ChangeCurTimeAction m_action;
 
         List<SpriteInstance> m_imgs;
@@ -38,7 +38,7 @@ namespace Screens
         {
             MaxTime = maxTime;
             MinTime = minTime;
-            m_bg = TextureContainer.GetSprite("images/menuBg", default(Vector2), 1000f);
+            m_bg = TextureContainer.GetSprite("images/menuBg", Vector2.Zero, 1000f);
             m_bg.SurfaceScale = new Vector2(270,70);
             m_bg.FlatColor = true;
             m_bg.Alpha = .7f;
@@ -67,7 +67,7 @@ namespace Screens
 
             m_curTime = frameVal;
             // Times are in milliseconds, so 1530 shows as "Time: 1.53".
-            m_Position = "Time: " + (int)m_curTime/10/100f;
+            m_timeLabel = "Time: " + (int)m_curTime/10/100f;
 
             m_keyFrames = new List<int>();
             m_keyCues = new List<SpriteInstance>();
@@ -103,15 +103,15 @@ namespace Screens
         /// Keeps key frames sorted by time, with m_keyCues and m_keyCues2 always matching
         /// m_keyFrames by index; adding an existing time only recolours and re-layers its marker.
         /// </summary>
-        public void AddKey(int ind, Color c, float depth)
+        public void AddKey(int time, Color c, float depth)
         {
-            if (!m_keyFrames.Contains(ind))
+            if (!m_keyFrames.Contains(time))
             {
                 for (int i = 0; i < m_keyFrames.Count; i++)
                 {
-                    if (m_keyFrames[i] > ind)
+                    if (m_keyFrames[i] > time)
                     {
-                        m_keyFrames.Insert(i, ind);
+                        m_keyFrames.Insert(i, time);
 
                         // The depth argument is divided by 100 to layer markers just above the
                         // bar; the outline is 0.001 behind its marker.
@@ -131,7 +131,7 @@ namespace Screens
                     }
                 }
                 // Reached only when no existing key is later, so the new key goes at the end.
-                m_keyFrames.Add(ind);
+                m_keyFrames.Add(time);
 
                 m_keyCues.Add(TextureContainer.GetSprite("images/whitesquare",
                     SceneRenderer.GetCameraPosition(), 99f + depth / 100f));
@@ -146,18 +146,18 @@ namespace Screens
             }
             else
             {
-                int frameSpot = m_keyFrames.IndexOf(ind);
+                int frameSpot = m_keyFrames.IndexOf(time);
                 m_keyCues[frameSpot].Color = c;
                 m_keyCues[frameSpot].Depth = 99f + depth / 100f;
                 m_keyCues2[frameSpot].Depth = 99f + depth / 100f - .001f;
             }
         }
         /// <summary>
-        /// Does nothing when i is not a key frame.
+        /// Does nothing when time is not a key frame.
         /// </summary>
-        public void RemoveKey(int i)
+        public void RemoveKey(int time)
         {
-            int keyfInd = m_keyFrames.IndexOf(i);
+            int keyfInd = m_keyFrames.IndexOf(time);
             if (keyfInd >= 0)
             {
                 m_keyCues.RemoveAt(keyfInd);
@@ -165,21 +165,21 @@ namespace Screens
                 m_keyFrames.RemoveAt(keyfInd);
             }
         }
-        public bool ContainsKey(int i)
+        public bool ContainsKey(int time)
         {
-            return m_keyFrames.Contains(i);
+            return m_keyFrames.Contains(time);
         }
         public void Draw(TimeTracker gameTime)
         {
             m_bar.Position = SceneRenderer.GetCameraPosition() + new Vector2(0f, 200f);
 
             // When MaxTime equals MinTime this divides by zero.
-            float ratio = (float)(m_curTime - MinTime) / (MaxTime - MinTime);
+            float ratio = (m_curTime - MinTime) / (MaxTime - MinTime);
             // A ratio of 0 puts the cue at the bar's left edge and 1 at its right edge.
             m_cue.Position = m_bar.Position - new Vector2(m_bar.SurfaceScale.X / 2f, 0f) +
                 new Vector2(m_bar.SurfaceScale.X * ratio, 0f);
 
-            SceneRenderer.DrawString(fonts.Hud,m_Position,
+            SceneRenderer.DrawString(fonts.Hud,m_timeLabel,
                 m_bar.Position + new Vector2(-100, 30), Color.Black, 100f);
 
             m_cue.Draw(gameTime);
@@ -244,7 +244,7 @@ namespace Screens
                     m_curTime = MaxTime;
                 }
 
-                m_Position = "Time: " + (int)m_curTime / 10 / 100f;
+                m_timeLabel = "Time: " + (int)m_curTime / 10 / 100f;
 
                 if (m_action != null)
                 {

@@ -38,7 +38,7 @@ namespace Screens
                 // Full stick deflection sweeps the whole range in 3 seconds. For example, a range
                 // of 10000 at 1/60 s per frame moves about 55.6 per frame. The 0.3 check above is
                 // a dead zone.
-                float frameAmt = ControlManager.LeftStick(ControlManager.ActiveMenuIndex).X * timeDiff * (float)(gameTime.FractionOfSecond) / 3.0f;
+                float frameAmt = ControlManager.LeftStick(ControlManager.ActiveMenuIndex).X * timeDiff * gameTime.FractionOfSecond / 3.0f;
                 m_vis.CurTime += frameAmt;
                 m_controller.ChangeSceneTime((int)m_vis.CurTime);
             }
@@ -46,23 +46,23 @@ namespace Screens
             {
                 // Triggers move up to 30000 per second, scaled by how far they are pressed. The
                 // shoulder buttons below move a fixed 100 per second.
-                m_vis.CurTime -= ((float)gameTime.FractionOfSecond * 30000.0f) * ControlManager.TriggerVal(ControlManager.ActiveMenuIndex, Microsoft.Xna.Framework.Input.Buttons.LeftTrigger);
+                m_vis.CurTime -= (gameTime.FractionOfSecond * 30000.0f) * ControlManager.TriggerVal(ControlManager.ActiveMenuIndex, Microsoft.Xna.Framework.Input.Buttons.LeftTrigger);
                 m_controller.ChangeSceneTime((int)m_vis.CurTime);
             }
             if (ControlManager.HoldingButton(ControlManager.ActiveMenuIndex, Microsoft.Xna.Framework.Input.Buttons.RightTrigger))
             {
-                m_vis.CurTime += ((float)gameTime.FractionOfSecond * 30000.0f) * ControlManager.TriggerVal(ControlManager.ActiveMenuIndex, Microsoft.Xna.Framework.Input.Buttons.RightTrigger);
+                m_vis.CurTime += (gameTime.FractionOfSecond * 30000.0f) * ControlManager.TriggerVal(ControlManager.ActiveMenuIndex, Microsoft.Xna.Framework.Input.Buttons.RightTrigger);
                 m_controller.ChangeSceneTime((int)m_vis.CurTime);
             }
 
             if (ControlManager.HoldingButton(ControlManager.ActiveMenuIndex, Microsoft.Xna.Framework.Input.Buttons.RightShoulder))
             {
-                m_vis.CurTime += ((float)gameTime.FractionOfSecond * 100.0f);
+                m_vis.CurTime += (gameTime.FractionOfSecond * 100.0f);
                 m_controller.ChangeSceneTime((int)m_vis.CurTime);
             }
             if (ControlManager.HoldingButton(ControlManager.ActiveMenuIndex, Microsoft.Xna.Framework.Input.Buttons.LeftShoulder))
             {
-                m_vis.CurTime -= ((float)gameTime.FractionOfSecond * 100.0f);
+                m_vis.CurTime -= (gameTime.FractionOfSecond * 100.0f);
                 m_controller.ChangeSceneTime((int)m_vis.CurTime);
             }
 
