@@ -24,7 +24,7 @@ namespace Screens
             m_bg = TextureContainer.GetSprite("images/menuBg", Vector2.Zero, 1000f);
             m_bg.SurfaceScale = new Vector2(1000, 720);
             m_bg.FlatColor = true;
-            m_bg.Position = new Vector2(0, 0);
+            m_bg.Position = Vector2.Zero;
 
             m_text = new List<string>();
             m_text.Add("Design and Development by");

@@ -24,9 +24,9 @@ namespace Screens
             m_msg = "Are you sure you want to\ndelete " + fileName + "?";
             m_menuItems = new List<MenuSelectionItem>();
             // "No" comes first and starts selected, so an immediate activate does not delete.
-            m_menuItems.Add(new BasicTextMenuItem("No", new MenuAction(CancelSave)));
-            m_menuItems.Add(new BasicTextMenuItem("Yes", new MenuAction(ConfirmSave)));
-            m_bg = TextureContainer.GetSprite("images/menuBg", new Vector2(0.0f, 0.0f), 1000);
+            m_menuItems.Add(new BasicTextMenuItem("No", new MenuAction(CancelDelete)));
+            m_menuItems.Add(new BasicTextMenuItem("Yes", new MenuAction(ConfirmDelete)));
+            m_bg = TextureContainer.GetSprite("images/menuBg", Vector2.Zero, 1000);
             m_bg.SurfaceScale = new Vector2(600.0f, 300.0f);
             m_bg.FlatColor = true;
             // The background position is fixed when the screen is built, while the message and
@@ -62,7 +62,7 @@ namespace Screens
             // Start, B and Back all count as No.
             if (ControlManager.PressedStart(ControlManager.ActiveMenuIndex)  || ControlManager.PressedButton(ControlManager.ActiveMenuIndex, Microsoft.Xna.Framework.Input.Buttons.B) || ControlManager.PressedBackButton(ControlManager.ActiveMenuIndex))
             {
-                this.CancelSave();
+                this.CancelDelete();
             }
             else if (ControlManager.PressedDown(ControlManager.ActiveMenuIndex))
             {
@@ -90,12 +90,12 @@ namespace Screens
             }
         }
 
-        public void CancelSave()
+        public void CancelDelete()
         {
             ScreenStorage.PopScreen("");
         }
 
-        public void ConfirmSave()
+        public void ConfirmDelete()
         {
             ScreenStorage.PopScreen("ConfirmDelete");
         }

@@ -23,7 +23,7 @@ namespace Screens
         {
             m_controller = controller;
             m_deleteText = "Are you sure you want to\ndelete this object from\nyour scene?";
-            m_bg = TextureContainer.GetSprite("images/menuBg", new Vector2(0, 0), 1000);
+            m_bg = TextureContainer.GetSprite("images/menuBg", Vector2.Zero, 1000);
             m_bg.SurfaceScale = new Vector2(500.0f, 300.0f);
             m_bg.FlatColor = true;
             // Fixed at construction, while the text and items follow the camera each draw.

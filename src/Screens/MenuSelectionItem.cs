@@ -107,7 +107,6 @@ namespace Screens
             // The bar sits to the right of the player count and shows connection quality.
             m_spr.Position = pos + new Vector2(200, 0);
             SceneRenderer.DrawString(fonts.menuFont, playerCount, pos + new Vector2(100, 0), c,1000);
-            m_spr.Position = pos + new Vector2(200, 0);
             m_spr.Draw(gameTime);
         }
 

@@ -45,10 +45,10 @@ namespace Screens
         {
             m_pauseMenu = pauseMenu;
             m_cubes = cubes;
-            m_bg = TextureContainer.GetSprite("images/menuBg", new Vector2(0.0f, 0.0f), 1000);
+            m_bg = TextureContainer.GetSprite("images/menuBg", Vector2.Zero, 1000);
             m_bg.SurfaceScale = new Vector2(600.0f, 800.0f);
             m_bg.FlatColor = true;
-            m_bg.Position = new Vector2(0.0f, 0.0f);
+            m_bg.Position = Vector2.Zero;
             m_menuItems = new List<BasicTextMenuItem>();
 
             // Menu item 0 is "No Music", so menu item k maps to track k - 1. The last item is
@@ -77,15 +77,15 @@ namespace Screens
         {
             m_bg.Draw(gameTime);
             m_cubes.Draw(gameTime);
-            Vector2 camPos = SceneRenderer.GetCameraPosition() - new Vector2(0.0f, 250.0f);
+            Vector2 itemPos = SceneRenderer.GetCameraPosition() - new Vector2(0.0f, 250.0f);
             // Drawing starts five items above the selection so the selected item stays visible. It
             // stops once the next draw position reaches Y 200.
             for (int i = Math.Max(m_iSelected, 5) - 5; i < m_menuItems.Count; i++)
             {
-                if (camPos.Y < 200.0f)
+                if (itemPos.Y < 200.0f)
                 {
-                    m_menuItems[i].Draw(gameTime, camPos);
-                    camPos += new Vector2(0.0f, m_menuItems[i].Size.Y);
+                    m_menuItems[i].Draw(gameTime, itemPos);
+                    itemPos += new Vector2(0.0f, m_menuItems[i].Size.Y);
                 }
             }
             m_previewButton.Position = SceneRenderer.GetCameraPosition() + new Vector2(-200.0f, 200.0f);

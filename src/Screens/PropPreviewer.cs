@@ -69,7 +69,7 @@ namespace Screens
         {
             // With InvertYAxis off, both stick axes are negated.
             int invert = 1;
-            if (!(PixelAnimator3d.SaveManager.InvertYAxis))
+            if (!SaveManager.InvertYAxis)
             {
                 invert = -1;
             }
@@ -87,16 +87,16 @@ namespace Screens
                 // This is LookVec turned 90 degrees in the XZ plane, a horizontal axis at right
                 // angles to the view, so the pitch turn stays in the vertical plane through the
                 // view.
-                Vector3 vec3 = new Vector3(
-                    m_camControl.LookVec.Z, //will be at either 90 deg to or -90 deg to resultVec
+                Vector3 pitchAxis = new Vector3(
+                    m_camControl.LookVec.Z, //will be at either 90 deg to or -90 deg to LookVec
                     0,
                     -m_camControl.LookVec.X);
                 // Normalize leaves NaN if LookVec points straight up or down, since X and Z are
                 // then zero.
-                vec3.Normalize();//give it len of one
+                pitchAxis.Normalize();//give it len of one
 
                 Matrix rotVecAxis = Matrix.CreateFromAxisAngle(
-                    vec3, //axis of rotation intersects tar vector(to keep it in a 2d plane and act near neutral inputs)
+                    pitchAxis, //axis of rotation intersects tar vector(to keep it in a 2d plane and act near neutral inputs)
                     invert * ControlManager.LeftStick(ControlManager.ActiveMenuIndex).Y *
                     PixelAnimator3d.SaveManager.ModifiedSensitivity * gameTime.FractionOfSecond * 3);
                 m_camControl.LookVec = Vector3.Transform(m_camControl.LookVec, rotVecAxis);

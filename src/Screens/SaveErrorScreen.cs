@@ -20,7 +20,7 @@ namespace Screens
             m_bg = TextureContainer.GetSprite("images/menuBg", Vector2.Zero, 1000);
             m_bg.SurfaceScale = new Vector2(650, 300);
             m_bg.FlatColor = true;
-            m_bg.Position = new Vector2(0, 0);
+            m_bg.Position = Vector2.Zero;
             m_cubes = cubes;
       
         }

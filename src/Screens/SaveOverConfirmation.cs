@@ -75,7 +75,6 @@ namespace Screens
             if (ControlManager.PressedStart(ControlManager.ActiveMenuIndex) || ControlManager.PressedButton(ControlManager.ActiveMenuIndex, Buttons.B) || ControlManager.PressedBackButton(ControlManager.ActiveMenuIndex))
             {
                 CancelSave();
-                return;
             }
             else if (ControlManager.PressedDown(ControlManager.ActiveMenuIndex))
             {
@@ -88,8 +87,6 @@ namespace Screens
                 }
 
                 m_menuItems[m_iSelected].IsActivated = true;
-                // Each branch returns so only one input is handled per frame.
-                return;
             }
             else if (ControlManager.PressedUp(ControlManager.ActiveMenuIndex))
             {
@@ -102,7 +99,6 @@ namespace Screens
                 }
 
                 m_menuItems[m_iSelected].IsActivated = true;
-                return;
             }
             else if (ControlManager.PressedActivate(ControlManager.ActiveMenuIndex))
             {

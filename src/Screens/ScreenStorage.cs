@@ -78,12 +78,12 @@ namespace Screens
         }
 
         /// <summary>
-        /// The covered screens that the flag selects, bottom first, then the top screen. A copy,
+        /// The covered screens that whenCovered selects, bottom first, then the top screen. A copy,
         /// so screens may push and pop while it is walked.
         /// </summary>
-        private static List<Screen> Covered(System.Predicate<Screen> flag)
+        private static List<Screen> Covered(System.Predicate<Screen> whenCovered)
         {
-            List<Screen> screens = m_screens.FindAll(s => s != PeekScreen() && flag(s));
+            List<Screen> screens = m_screens.FindAll(s => s != PeekScreen() && whenCovered(s));
             if (m_screens.Count > 0)
             {
                 screens.Add(PeekScreen());

@@ -65,11 +65,11 @@ namespace Screens {
                     scale*(float) m_title.ZDim/2f)*
                 Matrix.CreateRotationY(0.1f*(float) Math.Sin(3.5f*timer))*
                 Matrix.CreateRotationZ(0.3f*(float) Math.Sin(2.7f*timer)));
-            var view = Matrix.CreateLookAt(new Vector3(0, 0, -1), new Vector3(0, 0, 0), Vector3.Up);
+            var view = Matrix.CreateLookAt(new Vector3(0, 0, -1), Vector3.Zero, Vector3.Up);
 
-            var p = Matrix.CreatePerspectiveFieldOfView((float) (Math.PI/2f), m_device.Viewport.AspectRatio, 0.5f, 10000);
+            var projection = Matrix.CreatePerspectiveFieldOfView(MathHelper.PiOver2, m_device.Viewport.AspectRatio, 0.5f, 10000);
 
-            m_titleSub.Draw(m_title.Frames[0].World, view, p, 1, new Vector3(0, 0, -5));
+            m_titleSub.Draw(m_title.Frames[0].World, view, projection, 1, new Vector3(0, 0, -5));
         }
 
         public override void HandleInput(TimeTracker gameTime) {

@@ -105,12 +105,12 @@ namespace SoundManagement
             // 1 to step 2, so each step sounds once.
             if (Math.Floor((float)oldTime / (float)m_speed) != Math.Floor((float)m_iTimer / (float)m_speed))
             {
-                int foo = (int)Math.Floor((float)m_iTimer / (float)m_speed);
+                int step = (int)Math.Floor((float)m_iTimer / (float)m_speed);
                 for (int a = 0; a < m_playPoints.Count; ++a)
                 {
                     for (int b = 0; b < m_playPoints[a].Count; ++b)
                     {
-                        if (m_playPoints[a][b][foo])
+                        if (m_playPoints[a][b][step])
                         {
                             // The last argument spreads the rows from -1 toward +1: with 5 rows,
                             // rows 0..4 give -1, -0.67, -0.33, 0, 0.33.

@@ -17,31 +17,31 @@ namespace Menu.Tools
         /// The three lists are parallel: index i pairs a button, its action and its icon, so
         /// AddButton must always append to all three.
         /// </summary>
-        List<Buttons> button;
-        List<PressActivator> activator;
+        List<Buttons> m_buttons;
+        List<PressActivator> m_activators;
         List<SpriteInstance> m_spr;
         string m_text;
 
-        public GenericAcivator(Buttons b, PressActivator activate, string text, BUTTON_TYPES t)
+        public GenericAcivator(Buttons button, PressActivator activate, string text, BUTTON_TYPES buttonType)
         {
             m_text = text;
             m_spr = new List<SpriteInstance>();
-            m_spr.Add(ButtonManager.GetButton(t));
-            activator = new List<PressActivator>();
-            activator.Add(activate);
-            button = new List<Buttons>();
-            button.Add(b);
+            m_spr.Add(ButtonManager.GetButton(buttonType));
+            m_activators = new List<PressActivator>();
+            m_activators.Add(activate);
+            m_buttons = new List<Buttons>();
+            m_buttons.Add(button);
             m_size = new Vector2(250, 30);
             // With no icon for the first button the row takes no space in the menu layout.
             if (m_spr[0] == null)
                 m_size = new Vector2();
         }
 
-        public void AddButton(Buttons b, PressActivator activate, BUTTON_TYPES t)
+        public void AddButton(Buttons button, PressActivator activate, BUTTON_TYPES buttonType)
         {
-            m_spr.Add(ButtonManager.GetButton(t));
-            activator.Add(activate);
-            button.Add(b);
+            m_spr.Add(ButtonManager.GetButton(buttonType));
+            m_activators.Add(activate);
+            m_buttons.Add(button);
             // With more than one button the text is drawn, so the row takes its space again.
             m_size = new Vector2(250, 30);
         }
@@ -50,13 +50,13 @@ namespace Menu.Tools
 
         public override void HandleInput(Renderer.TimeTracker gameTime)
         {
-            for (int i = 0; i < button.Count; i++)
+            for (int i = 0; i < m_buttons.Count; i++)
             {
                 // Every pressed button in the row fires its own action, so two presses in one
                 // frame run two actions in list order.
-                if (ControlManager.PressedButton(ControlManager.ActiveMenuIndex, button[i]))
+                if (ControlManager.PressedButton(ControlManager.ActiveMenuIndex, m_buttons[i]))
                 {
-                    activator[i]();
+                    m_activators[i]();
                 }
             }
         }

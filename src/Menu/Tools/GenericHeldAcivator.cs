@@ -16,31 +16,31 @@ namespace Menu.Tools
         /// <summary>
         /// Parallel lists: index i pairs a button, its action and its icon.
         /// </summary>
-        List<Buttons> button;
-        List<PressActivator> activator;
+        List<Buttons> m_buttons;
+        List<PressActivator> m_activators;
         List<SpriteInstance> m_spr;
         string m_text;
 
-        public GenericHeldAcivator(Buttons b, PressActivator activate, string text, BUTTON_TYPES t)
+        public GenericHeldAcivator(Buttons button, PressActivator activate, string text, BUTTON_TYPES buttonType)
         {
             m_text = text;
             m_spr = new List<SpriteInstance>();
-            activator = new List<PressActivator>();
-            button = new List<Buttons>();
-            m_spr.Add(ButtonManager.GetButton(t));
-            activator.Add(activate);
-            button.Add(b);
+            m_activators = new List<PressActivator>();
+            m_buttons = new List<Buttons>();
+            m_spr.Add(ButtonManager.GetButton(buttonType));
+            m_activators.Add(activate);
+            m_buttons.Add(button);
 
             m_size = new Vector2(250, 30);
             if (m_spr == null)
                 m_size = new Vector2();
         }
 
-        public void AddButton(Buttons b, PressActivator activate, BUTTON_TYPES t)
+        public void AddButton(Buttons button, PressActivator activate, BUTTON_TYPES buttonType)
         {
-            m_spr.Add(ButtonManager.GetButton(t));
-            activator.Add(activate);
-            button.Add(b);
+            m_spr.Add(ButtonManager.GetButton(buttonType));
+            m_activators.Add(activate);
+            m_buttons.Add(button);
         }
 
         public delegate void PressActivator();
@@ -51,9 +51,9 @@ namespace Menu.Tools
             // the same length.
             for (int i = 0; i < m_spr.Count; i++)
             {
-                if (ControlManager.HoldingButton(ControlManager.ActiveMenuIndex, button[i]))
+                if (ControlManager.HoldingButton(ControlManager.ActiveMenuIndex, m_buttons[i]))
                 {
-                    activator[i]();
+                    m_activators[i]();
                 }
             }
         }

@@ -10,13 +10,13 @@ namespace Menu.Tools
     /// </summary>
     public class GenericReleaseAcivator : MenuItem
     {
-        Buttons button;
-        PressActivator activator;
+        Buttons m_button;
+        PressActivator m_activator;
 
-        public GenericReleaseAcivator(Buttons b, PressActivator activate)
+        public GenericReleaseAcivator(Buttons button, PressActivator activate)
         {
-            activator = activate;
-            button = b;
+            m_activator = activate;
+            m_button = button;
         }
 
         public delegate void PressActivator();
@@ -25,9 +25,9 @@ namespace Menu.Tools
         {
             // Fires each frame while the button is up, so the action should tolerate repeated
             // calls.
-            if (!ControlManager.HoldingButton(ControlManager.ActiveMenuIndex, button))
+            if (!ControlManager.HoldingButton(ControlManager.ActiveMenuIndex, m_button))
             {
-                activator();
+                m_activator();
             }
         }
     }
