@@ -818,7 +818,7 @@ namespace Screens
                         }
                     }
                     m_bPlayback = false;
-                    // The look vector is reset to a length of CAM_DIST so that move speed goes back to
+                    // The look vector is reset to CAM_DIST long so that move speed goes back to
                     // the editor default after the playback camera changed it.
                     m_cam.LookVec = Vector3.Normalize(m_cam.LookVec) * CAM_DIST;  // Reset the camera to look the right way
                     m_credScreen = null;  // Again, just in case
